@@ -9,6 +9,7 @@ using ValueType = torneTec.EIF.Action.ValueType;
 
 namespace torneTec.EIF.Datamanager.Opcode.Function
 {
+  using Container = torneTec.EIF.Container.Container;
   public class OpcodeGenerator
   {
     private readonly IEnumerable<IObjectBase> iEnErrorReturn = new IObjectBase[] { null };

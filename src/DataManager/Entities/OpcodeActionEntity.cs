@@ -1,5 +1,4 @@
 using TorneTec.Hbc.Data;
-using TorneTec.Hbc.Data.Helpers.DataMapper;
 using TorneTec.Hbc.Data.Helpers.Generator;
 using TorneTec.Hbc.Data.Management;
 using torneTec.EIF.Tools;

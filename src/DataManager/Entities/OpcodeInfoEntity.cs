@@ -1,7 +1,6 @@
 using System.Linq;
 
 using TorneTec.Hbc.Data;
-using TorneTec.Hbc.Data.Helpers.DataMapper;
 using TorneTec.Hbc.Data.Helpers.Generator;
 using TorneTec.Hbc.Data.Management;
 using torneTec.EIF.Tools;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
 
-using torneTec.EIF.ActionProcessor;
 using TorneTec.Hbc.Data.Management;
 using TorneTec.Hbc.Data;
 

@@ -4,7 +4,6 @@ using System.Collections;
 
 using TorneTec.Hbc.Data.Management;
 using TorneTec.Hbc.Data;
-using TorneTec.Hbc.Data.Helpers.DataMapper;
 using TorneTec.Hbc.Data.Helpers.Generator;
 using torneTec.EIF.Tools;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using TorneTec.Hbc.Data;
 using TorneTec.Hbc.Data.Helpers.DataAccessor;
-using TorneTec.Hbc.Data.Helpers.DataMapper;
 using TorneTec.Hbc.Data.Helpers.Function;
 using TorneTec.Hbc.Data.Management;
 

@@ -9,6 +9,7 @@ using torneTec.Common.Foundation.FundamentalTypes;
 
 namespace torneTec.EIF.Datamanager.Opcode.Entities
 {
+  using Container = torneTec.EIF.Container.Container;
   [PropertySet("torneTec_EIF_Opcode_SubSequence_Info")]
   public class OpcodeSubSequenceEntity
   {

@@ -6,6 +6,7 @@ using TorneTec.Hbc.Data.Helpers.Generator;
 
 namespace torneTec.EIF.Datamanager.Opcode.Generator
 {
+  using Container = torneTec.EIF.Container.Container;
   public class OpcodeGenerator : GeneratorBase<IObjectBase>
   {
     private Function.OpcodeGenerator Generator;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using torneTec.Common.Foundation.FundamentalTypes;
-using torneTec.Common.Foundation.BasicDataStructures.Property;
 using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 using TorneTec.Hbc.Data;
 using TorneTec.Hbc.Data.Management;
@@ -15,6 +14,7 @@ using torneTec.EIF.Datamanager.Opcode.Function;
 
 namespace torneTec.EIF.Datamanager.Opcode.Entities
 {
+    using Container = torneTec.EIF.Container.Container;
     using OpcodeDataNames = Data.OpcodeDataNames;
     using OpcodeFlags = torneTec.EIF.Dataobject.Definitions.Opcode.Flags;
     using Action = torneTec.EIF.Action.ActionBase<torneTec.EIF.Action.ValueTypeUInt64>;

@@ -1,5 +1,6 @@
 namespace torneTec.EIF.Datamanager.Opcode.Function
 {
+    using Container = torneTec.EIF.Container.Container;
     using torneTec.EIF.Action;
     using TorneTec.Hbc.Data;
     using System;

@@ -9,6 +9,7 @@ using torneTec.EIF.Action;
 
 namespace torneTec.EIF.Action
 {
+    using Container = torneTec.EIF.Container.Container;
     public class FunctionProcessorOpcode<T> : FunctionProcessorBase where T : ValueType
     {
         private Func<IObjectBase> OpcodeProvider;

@@ -13,6 +13,7 @@ using DataAccessHelpers = TorneTec.Hbc.Data.Helpers.DataAccessor;
 
 namespace torneTec.EIF.Datamanager.Opcode.Entities
 {
+    using Container = torneTec.EIF.Container.Container;
     #region PropertySet torneTec_EIF_Opcode_Modification
 
     /// <summary>

@@ -3,12 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using TorneTec.Hbc.Data;
 using TorneTec.Hbc.Data.Management;
-using TorneTec.Hbc.Script;
 using torneTec.EIF.Tools;
 using TorneTec.Hbc.Data.Helpers.Generator;
-using TorneTec.Hbc.Data.Selectables;
-using TorneTec.Hbc;
-using TorneTec.Hbc.Transformation.DataAccess;
 
 namespace torneTec.EIF.Datamanager.Opcode.Generator
 {

@@ -8,6 +8,7 @@ using TorneTec.Hbc.Data.Management;
 using System;
 namespace torneTec.EIF.Datamanager.Opcode.Generator
 {
+    using Container = torneTec.EIF.Container.Container;
     public class OpcodeModificationGenerator : GeneratorBase<IObjectBase>
     {
         private torneTec.EIF.Datamanager.Opcode.Function.OpcodeModificationGenerator Generator;

@@ -5,7 +5,6 @@ using TorneTec.Hbc.Data;
 using TorneTec.Hbc.Data.Helpers.Function;
 using torneTec.EIF.Container;
 using System.Collections;
-using TorneTec.Hbc.Data.Violation;
 using torneTec.EIF.Tools;
 using TorneTec.Hbc.Data.Management;
 using TorneTec.Hbc.Data.Helpers.RelationAccessor;

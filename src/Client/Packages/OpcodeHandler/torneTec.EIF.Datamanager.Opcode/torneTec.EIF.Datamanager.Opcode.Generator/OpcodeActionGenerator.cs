@@ -2,12 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TorneTec.Hbc.Data;
-using TorneTec.Hbc.Data.Common;
 using TorneTec.Hbc.Data.Helpers.Generator;
 using torneTec.EIF.Tools;
 
 namespace torneTec.EIF.Datamanager.Opcode.Generator
 {
+    using Container = torneTec.EIF.Container.Container;
     public class OpcodeActionGenerator : GeneratorBase<IObjectBase>
     {
         private IDataAccessor<string> iDatAction;       

@@ -3,13 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using torneTec.EIF.Datamanager.Opcode.Function;
 using TorneTec.Hbc.Data;
-using TorneTec.Hbc.Data.Common;
 using TorneTec.Hbc.Data.Helpers.Generator;
 using TorneTec.Hbc.Data.Management;
 using torneTec.EIF.Tools;
 
 namespace torneTec.EIF.Datamanager.Opcode.Generator
 {
+    using Container = torneTec.EIF.Container.Container;
     public class OpcodeSequenceGenerator : GeneratorBase<IObjectBase>
     {
         private Function.OpcodeSequenceGenerator Generator;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TorneTec.Hbc.Data;
-using TorneTec.Hbc.Data.Common;
 using TorneTec.Hbc.Data.Helpers.Generator;
 using torneTec.EIF.Tools;
 using TorneTec.Hbc.Data.Management;

@@ -5,7 +5,6 @@ using System.Linq;
 using torneTec.Common.Foundation.FundamentalTypes;
 using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 using TorneTec.Hbc.Data;
-using TorneTec.Hbc.Data.Common;
 using TorneTec.Hbc.Data.Helpers.Misc;
 using TorneTec.Hbc.Data.Helpers.RelationAccessor;
 using torneTec.EIF.Tools.Base;
@@ -14,6 +13,7 @@ using torneTec.EIF.Tools;
 
 namespace torneTec.EIF.Datamanager.Opcode.Relation
 {
+    using Container = torneTec.EIF.Container.Container;
     public class Modification2OpcodeSequence : DecoratorRelationAccessor
     {
         private torneTec.EIF.Tools.Base.Tool BaseTool;

@@ -1,0 +1,119 @@
+// Stand-in for torneTec.EIF.Tools.Base and torneTec.EIF.Tools.Opcode: the tools that hold the accessors a relation accessor works with,
+// made from the Handle and Flags containers, and the cache of relation accessors per handle.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using TorneTec.Hbc.Data;
+
+namespace torneTec.EIF.Tools.Base
+{
+    using Container = torneTec.EIF.Container.Container;
+
+    public class Tool
+    {
+        public Tool(Container handle, Container flags)
+        {
+            Access = handle.Get<Access>();
+            iDatIsDeleted = Access.DataAspect.GetDataAccessor<bool>("IsDeleted");
+            iDatAddress = Access.DataAspect.GetDataAccessor<ulong>("Address");
+            iDatLength = Access.DataAspect.GetDataAccessor<ulong>("Length");
+        }
+
+        public Access Access { get; }
+        public IDataAccessor<bool> iDatIsDeleted { get; }
+        public IDataAccessor<ulong> iDatAddress { get; }
+        public IDataAccessor<ulong> iDatLength { get; }
+
+        public void Delete(IObjectBase iObject) => iDatIsDeleted.SetValue(iObject, true);
+    }
+
+    /// <summary>Relation accessors built once per handle (the argument at the index); the last one built is the default one, answered when that argument is missing.</summary>
+    public static class RelationAccessorCache
+    {
+        private static readonly Dictionary<(string, object), IRelationAccessor> cache = new Dictionary<(string, object), IRelationAccessor>();
+        private static readonly Dictionary<string, IRelationAccessor> defaults = new Dictionary<string, IRelationAccessor>();
+
+        public static IRelationAccessor CacheAsDefaultObject(string name, IList args, int index, Func<string, IList, IRelationAccessor> factory)
+        {
+            if (args == null || args.Count <= index || args[index] == null)
+            {
+                return defaults.TryGetValue(name, out var known) ? known : null;
+            }
+            if (!cache.TryGetValue((name, args[index]), out var relation))
+            {
+                relation = factory(name, args);
+                cache[(name, args[index])] = relation;
+            }
+            defaults[name] = relation;
+            return relation;
+        }
+    }
+}
+
+namespace torneTec.EIF.Tools.Opcode
+{
+    using Container = torneTec.EIF.Container.Container;
+
+    public class Tool
+    {
+        /// <summary>Name of the Handle entry holding the free code areas (address to length) as an IDictionary&lt;ulong, ulong&gt;.</summary>
+        public const string FreeCodeAreas = "FreeCodeAreas";
+
+        public Tool(Container handle, Container flags)
+        {
+            var access = handle.Get<Access>();
+            var kernel = handle.Get<Access>("DataKernel");
+            var areas = handle.Get<IDictionary<ulong, ulong>>(FreeCodeAreas) ?? new Dictionary<ulong, ulong>();
+            var modifications = kernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_ModificationEntities");
+            var iDatAddress = access.DataAspect.GetDataAccessor<ulong>("Address");
+            iDatLength = access.DataAspect.GetDataAccessor<ulong>("Length");
+            FreeCodeAreasFunctor = () => Free(areas, modifications.TopNodes.Select(m => (iDatAddress.GetValue(m), iDatLength.GetValue(m))));
+            iRelOpcodeSequenceHookPre = access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Hook_Pre", handle);
+            iRelOpcodeSequenceHookPost = access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Hook_Post", handle);
+            iRelOpcodeSequenceExecute = access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Execute", handle);
+            iRelOpcodeModificationPre = access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Pre", handle);
+            iRelOpcodeModificationPost = access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Post", handle);
+            iRelBaseOpcodeModificationPre = kernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Pre");
+            iRelBaseOpcodeModificationPost = kernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Post");
+        }
+
+        public Func<Dictionary<ulong, ulong>> FreeCodeAreasFunctor { get; }
+        public IDataAccessor<ulong> iDatLength { get; }
+        public IRelationAccessor iRelOpcodeSequenceHookPre { get; }
+        public IRelationAccessor iRelOpcodeSequenceHookPost { get; }
+        public IRelationAccessor iRelOpcodeSequenceExecute { get; }
+        public IRelationAccessor iRelOpcodeModificationPre { get; }
+        public IRelationAccessor iRelOpcodeModificationPost { get; }
+        public IRelationAccessor iRelBaseOpcodeModificationPre { get; }
+        public IRelationAccessor iRelBaseOpcodeModificationPost { get; }
+
+        /// <summary>The areas less the ranges (address, length) that are taken.</summary>
+        private static Dictionary<ulong, ulong> Free(IDictionary<ulong, ulong> areas, IEnumerable<(ulong Address, ulong Length)> taken)
+        {
+            var free = new Dictionary<ulong, ulong>(areas);
+            foreach (var range in taken.Where(range => range.Length > 0))
+            {
+                foreach (var area in free.ToList())
+                {
+                    ulong end = area.Key + area.Value;
+                    ulong takenEnd = range.Address + range.Length;
+                    if (range.Address >= end || takenEnd <= area.Key)
+                    {
+                        continue;
+                    }
+                    free.Remove(area.Key);
+                    if (range.Address > area.Key)
+                    {
+                        free[area.Key] = range.Address - area.Key;
+                    }
+                    if (takenEnd < end)
+                    {
+                        free[takenEnd] = end - takenEnd;
+                    }
+                }
+            }
+            return free;
+        }
+    }
+}
