@@ -22,6 +22,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Data
             public const string ATTRIBUTE_ADDRESS_NEXT_NEGATIVE = "AddressNextNegative";
             public const string ATTRIBUTE_ADDRESS_NEXT_NEGATIVE_VALID = "AddressNextNegativeValid";
             public const string ATTRIBUTE_ADDRESS_NEXT_SKIP = "AddressNextSkip";
+            public const string ATTRIBUTE_ADDRESS_END = "AddressEnd";
             public const string ATTRIBUTE_ADDRESS_MEM_READ = "AddressMemRead";
             public const string ATTRIBUTE_ADDRESS_MEM_READ_VALID = "AddressMemReadValid";
             public const string ATTRIBUTE_ADDRESS_MEM_WRITE = "AddressMemWrite";

@@ -463,6 +463,15 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
 
             return AddressNextSkip;
         }
+        [DataAccessorProvider(OpcodeDataNames.Common.ATTRIBUTE_ADDRESS_END)]
+        public IDataAccessor<UInt64> AddressEnd(System.Collections.IList args)
+        {
+            SimpleDataAccessor<ulong> AddressEnd = new SimpleDataAccessor<ulong>();
+            AddressEnd.SetGetterFunction(iObjectBase => iDatAddress.GetValue(iObjectBase) + iDatLengthClient.GetValue(iObjectBase) - 1);
+            AddressEnd.SettableFunction = SettableFunctions.ReadOnly;
+
+            return AddressEnd;
+        }
         [DataAccessorProvider(OpcodeDataNames.Common.ATTRIBUTE_LENGTH)]
         public IDataAccessor<UInt64> Length(System.Collections.IList args)
         {
