@@ -150,7 +150,7 @@ namespace TorneTec.Hbc.Data
             {
                 return relation.Where(edge => edge.Value.Contains(parent)).Select(edge => edge.Key).Where(Kernel.Live).ToList();
             }
-            return relation.TryGetValue(parent, out var children) ? children.Where(Kernel.Live).ToList() : new List<IObjectBase>();
+            return relation.TryGetValue(parent, out var children) ? children.Where(child => child == null || Kernel.Live(child)).ToList() : new List<IObjectBase>();
         }
 
         public IResult CanAdd(IEnumerable<IObjectBase> children, IObjectBase parent, IObjectBase follower) => parent == null ? Result.Error : Result.Success;
@@ -191,11 +191,17 @@ namespace TorneTec.Hbc.Data
             list.Insert(index < 0 ? list.Count : index, child);
         }
 
+        /// <summary>Replaces the children; a null child keeps its place (a link of that kind that is not set).</summary>
         public IResult Set(IObjectBase parent, IEnumerable<IObjectBase> children)
         {
             var list = (children ?? Enumerable.Empty<IObjectBase>()).ToList();
-            Clear(parent);
-            return Add(list, parent, null);
+            if (inverse || parent == null)
+            {
+                Clear(parent);
+                return Add(list, parent, null);
+            }
+            kernel.Relation(name)[parent] = list;
+            return Result.Success;
         }
 
         public IResult Remove(IObjectBase child, IObjectBase parent)

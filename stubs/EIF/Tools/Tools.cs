@@ -28,7 +28,8 @@ namespace torneTec.EIF.Tools.Base
         public void Delete(IObjectBase iObject) => iDatIsDeleted.SetValue(iObject, true);
     }
 
-    /// <summary>Relation accessors built once per handle (the argument at the index); the last one built is the default one, answered when that argument is missing.</summary>
+    /// <summary>Relation accessors built once per handle (the argument at the index) and number of arguments; the last one built is the default one, answered when that argument is missing.
+    /// While one is being built, a request for the same name and handle gets a placeholder that forwards to it once built (a relation may contain itself).</summary>
     public static class RelationAccessorCache
     {
         private static readonly Dictionary<(string, object), IRelationAccessor> cache = new Dictionary<(string, object), IRelationAccessor>();
@@ -40,13 +41,42 @@ namespace torneTec.EIF.Tools.Base
             {
                 return defaults.TryGetValue(name, out var known) ? known : null;
             }
-            if (!cache.TryGetValue((name, args[index]), out var relation))
+            var key = (name + "/" + args.Count, args[index]);
+            if (!cache.TryGetValue(key, out var relation))
             {
-                relation = factory(name, args);
-                cache[(name, args[index])] = relation;
+                var placeholder = new PendingRelation();
+                cache[key] = placeholder;
+                try
+                {
+                    relation = factory(name, args);
+                }
+                catch
+                {
+                    cache.Remove(key);
+                    throw;
+                }
+                placeholder.Built = relation;
+                cache[key] = relation;
             }
             defaults[name] = relation;
             return relation;
+        }
+
+        /// <summary>Stands for a relation accessor still being built and forwards every call to it once it is.</summary>
+        private class PendingRelation : IRelationAccessor
+        {
+            internal IRelationAccessor Built { get; set; }
+
+            private IRelationAccessor Target => Built ?? throw new InvalidOperationException("relation accessor used while it is being built");
+
+            public IEnumerable<IObjectBase> TopNodes => Target.TopNodes;
+            public IRelationAccessor InverseRelation => Target.InverseRelation;
+            public IEnumerable<IObjectBase> Children(IObjectBase parent) => Target.Children(parent);
+            public IResult CanAdd(IEnumerable<IObjectBase> children, IObjectBase parent, IObjectBase follower) => Target.CanAdd(children, parent, follower);
+            public IResult Add(IEnumerable<IObjectBase> children, IObjectBase parent, IObjectBase follower) => Target.Add(children, parent, follower);
+            public IResult Set(IObjectBase parent, IEnumerable<IObjectBase> children) => Target.Set(parent, children);
+            public IResult Remove(IObjectBase child, IObjectBase parent) => Target.Remove(child, parent);
+            public IResult Clear(IObjectBase parent) => Target.Clear(parent);
         }
     }
 }

@@ -594,7 +594,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                     IRelationAccessor iModPst = initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Post");
 
                     IRelationAccessor iOpcode = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode", args[0]);
-                    IRelationAccessor iOpcodeInner = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Inner", args[0]);
+                    IRelationAccessor iOpcodeInner = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification2Opcode_Inner", args[0]);
 
                     IRelationAccessor iOpcode_5_6 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iSequenceEntry, iOpcode });
                     IRelationAccessor iOpcode_6_7 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iSequenceHookPre, iOpcode });
@@ -841,7 +841,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                     IRelationAccessor iModPst = initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Post");
 
                     IRelationAccessor iOpcode = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode", args[0]);
-                    IRelationAccessor iOpcodeInner = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Inner", args[0]);
+                    IRelationAccessor iOpcodeInner = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification2Opcode_Inner", args[0]);
 
                     IRelationAccessor iOpcode_2_3_4 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch",
                         args[0],
