@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using torneTec.EIF.Action;
-using torneTec.EIF.Dataobject.Definitions.Opcode;
 using TorneTec.Hbc.Data;
 
 namespace torneTec.EIF.Datamanager.Opcode.Example
 {
     using Container = torneTec.EIF.Container.Container;
+    using OpcodeFlags = torneTec.EIF.Dataobject.Definitions.Opcode.Flags;
 
     /// <summary>
     /// Does the host's part: loads the plug-in into the host, builds the Handle and Flags containers the way the plug-in's generators
@@ -41,7 +41,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Example
         public T Get<T>(string name, IObjectBase iObject) => Management.GetDataAccessor<T>(name).GetValue(iObject);
 
         /// <summary>An opcode info of the set: name, code, flags, format, actions Prepare/Generate/Validate and parameters.</summary>
-        public IObjectBase Info(string name, byte[] code, Flags flags, IObjectBase format, string prepare, string generate, string validate, params string[] parameters)
+        public IObjectBase Info(string name, byte[] code, OpcodeFlags flags, IObjectBase format, string prepare, string generate, string validate, params string[] parameters)
         {
             var parameterObjects = parameters.Select(p => Generator("torneTec_EIF_Opcode_Parameter").Generate(p, typeof(ulong).FullName)).ToList();
             return Generator("torneTec_EIF_Opcode_Info").Generate(name, new List<byte>(code), flags, "", prepare, "", "", "", "", "", generate, validate,
@@ -54,17 +54,14 @@ namespace torneTec.EIF.Datamanager.Opcode.Example
         public void DefineOpcodeSet()
         {
             var next = "opc.address.next = opc.address + 2";
-            var fixedFormat = Generator("torneTec_EIF_Opcode_Format").Generate("F16_FIXED", new List<byte> { 0xFF, 0xFF }, (byte)16, next, next);
+            var fixedFormat = Generator("torneTec_EIF_Opcode_Format").Generate("F16_FIXED", new List<byte> { 0xFF, 0xFF }, (byte)16, "", "");
             var format = Generator("torneTec_EIF_Opcode_Format").Generate("F16", new List<byte> { 0xF0, 0x00 }, (byte)16, "", "");
-            Info("NOP", new byte[] { 0x00, 0x00 }, Dataobject.Definitions.Opcode.Flags.autoIncrement | Dataobject.Definitions.Opcode.Flags.REPEAT_UNTIL, fixedFormat, "", "", "");
-            Info("RET", new byte[] { 0xFF, 0xFF }, Dataobject.Definitions.Opcode.Flags.deterministc | Dataobject.Definitions.Opcode.Flags.CodeOpcode_Change_Flow, fixedFormat, "", "", "");
-            Info("LDI", new byte[] { 0x10, 0x00 }, Dataobject.Definitions.Opcode.Flags.autoIncrement | Dataobject.Definitions.Opcode.Flags.IOLL_BLOCK | Dataobject.Definitions.Opcode.Flags.ACTIVE, format,
-                next, "opc = (r << 8) | i; " + next, "generator.valid = r < 16 && i < 256", "r", "i");
-            Info("JMP", new byte[] { 0x20, 0x00 }, Dataobject.Definitions.Opcode.Flags.autoIncrement | Dataobject.Definitions.Opcode.Flags.CodeOpcode_Jump, format,
-                "opc.address.next = opc & 0xFFF", "opc = a; opc.address.next = a", "generator.valid = a < 0x1000", "a");
-            Info("CALL", new byte[] { 0x30, 0x00 }, Dataobject.Definitions.Opcode.Flags.autoIncrement | Dataobject.Definitions.Opcode.Flags.CodeOpcode_Call, format,
-                "opc.address.next = opc & 0xFFF", "opc = a; opc.address.next = a", "generator.valid = a < 0x1000", "a");
-            Info("BEQ", new byte[] { 0x40, 0x00 }, Dataobject.Definitions.Opcode.Flags.autoIncrement | Dataobject.Definitions.Opcode.Flags.CodeOpcode_Change_Flow, format,
+            Info("NOP", new byte[] { 0x00, 0x00 }, OpcodeFlags.autoIncrement | OpcodeFlags.REPEAT_UNTIL, fixedFormat, next, next, "");
+            Info("RET", new byte[] { 0xFF, 0xFF }, OpcodeFlags.deterministc | OpcodeFlags.IOLL_BLOCK | OpcodeFlags.RIPE_STEAL | OpcodeFlags.ACTIVE, fixedFormat, "", "", "");
+            Info("LDI", new byte[] { 0x10, 0x00 }, OpcodeFlags.autoIncrement | OpcodeFlags.REPEAT_UNTIL, format, "", "opc = (r << 8) | i; " + next, "generator.valid = r < 16 && i < 256", "r", "i");
+            Info("JMP", new byte[] { 0x20, 0x00 }, OpcodeFlags.CodeOpcode_Jump, format, "opc.address.next = opc & 0xFFF", "opc = a; opc.address.next = a", "generator.valid = a < 0x1000", "a");
+            Info("CALL", new byte[] { 0x30, 0x00 }, OpcodeFlags.autoIncrement | OpcodeFlags.CodeOpcode_Call, format, "", "opc = a; " + next, "generator.valid = a < 0x1000", "a");
+            Info("BEQ", new byte[] { 0x40, 0x00 }, OpcodeFlags.autoIncrement | OpcodeFlags.CodeOpcode_Change_Flow | OpcodeFlags.BranchConditional, format,
                 "opc.address.next.positive = opc.address + 2 + (opc & 0xFFF); opc.address.next.negative = opc.address + 2", "opc = d", "generator.valid = d < 0x1000", "d");
             Generator("torneTec_EIF_Opcode_Action", Handle, Flags).Generate("opc.address.next = opc.address + 2");
         }

@@ -429,7 +429,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
 
         ValueType valueValid = this.OpcodeTools.ActionGeneratorValid.GetValue(iFunctionProcessor, this.OpcodeTools.Flags);
 
-        if (!valueValid)
+        if (!valueValid || 0 == (int)valueValid)
         {
           this.DeleteOpcodes(new List<IObjectBase>() { iObjectOpcodeCode, iObjectOpcodeCurrent });
           return this.iEnErrorReturn;

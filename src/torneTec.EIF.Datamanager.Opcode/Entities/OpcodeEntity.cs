@@ -263,7 +263,6 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             {
                 return iDatAddressNext.GetValue(iObjectBase) ?? EmptyList;
             });
-            AddressNext.SettableFunction = SettableFunctions.ReadOnly;
 
             return AddressNext;
         }
