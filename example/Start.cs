@@ -66,6 +66,25 @@ namespace torneTec.EIF.Datamanager.Opcode.Example
             Generator("torneTec_EIF_Opcode_Action", Handle, Flags).Generate("opc.address.next = opc.address + 2");
         }
 
+        /// <summary>
+        /// A sequence info with its parameters and one sub-sequence whose elements (part, generator, name, argument expressions) the host links
+        /// under Prepare, Execute or Post.
+        /// </summary>
+        public IObjectBase SequenceInfo(string name, string generate, string validate, string[] parameters, params (string Part, string Generator, string Name, string[] Arguments)[] elements)
+        {
+            var kernel = Host.BaseAccess.DataAspect;
+            var parameterObjects = parameters.Select(p => Generator("torneTec_EIF_Opcode_Parameter").Generate(p, typeof(ulong).FullName)).ToList();
+            var info = Generator("torneTec_EIF_Opcode_Sequence_Info").Generate(name, parameterObjects, generate, validate);
+            var subSequence = Generator("torneTec_EIF_Opcode_SubSequence_Info").Generate("");
+            kernel.GetRelationAccessor("torneTec_EIF_Opcode_SubSequence_Info").Add(subSequence, info);
+            foreach (var element in elements)
+            {
+                var elementInfo = Generator("torneTec_EIF_Opcode_SubSequence_Element_Info").Generate(element.Name, element.Generator, new List<string>(element.Arguments));
+                kernel.GetRelationAccessor("torneTec_EIF_Opcode_SubSequence_Element_Info_" + element.Part).Add(elementInfo, subSequence);
+            }
+            return info;
+        }
+
         /// <summary>Decodes the bytes at the address: one opcode per instruction, up to the first bytes no opcode matches.</summary>
         public IList<IObjectBase> Decode(ulong address, IList<byte> code, params ulong[] breakPoints)
         {

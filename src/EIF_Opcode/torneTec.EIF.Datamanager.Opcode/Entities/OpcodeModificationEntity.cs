@@ -294,7 +294,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
                     foreach (var item in iRelOpcodeSequenceExecute.Children(obj).ToList())
                     {
                         var opcSeqInfo = iRelOpcodeSequenceInfo.Children(item).ToList();
-                        if (1 == opcSeqInfo.Count)
+                        if (1 == opcSeqInfo.Count && 1 == iRelOpcodeSequenceInfo.InverseRelation.Children(opcSeqInfo[0]).Count())
                         {
                             iDatClientIsDeleted.SetValue(opcSeqInfo[0], true);
                         }
