@@ -1003,14 +1003,14 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             {
                 OpcodeFlags flgs = (OpcodeFlags)iDatFlags.GetValue(iObject);
                 if (SpecialHandlingFlags != (flgs & SpecialHandlingFlags)) return null;
-                return iRelOpcode.Children(iObject).ElementAtOrDefault(0);
+                return iRelOpcode.Children(iObject).ElementAtOrDefault(1);
             });
             AccessorOpcodeNextCall.SetSetterFunction(delegate(Pair<IObjectBase, IObjectBase> Pair)
             {
                 OpcodeFlags flgs = (OpcodeFlags)iDatFlags.GetValue(Pair.First);
                 if (SpecialHandlingFlags != (flgs & SpecialHandlingFlags)) return Result.Error;
                 List<IObjectBase> Children = new List<IObjectBase>(iRelOpcode.Children(Pair.First));
-                if (1 > Children.Count) Children[1] = Pair.Second;
+                if (1 < Children.Count) Children[1] = Pair.Second;
                 else
                 {
                     if (0 == Children.Count)
@@ -1037,7 +1037,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
                 if (SpecialHandlingFlagsBranch == (flgs & SpecialHandlingFlagsBranch))
                     return iRelOpcode.Children(iObject).ElementAtOrDefault(0);
                 else if (SpecialHandlingFlagsCondition == (flgs & SpecialHandlingFlagsCondition))
-                    return iRelOpcode.Children(iObject).ElementAtOrDefault(3);
+                    return iRelOpcode.Children(iObject).ElementAtOrDefault(2);
                 return null;
             });
             AccessorOpcodeNextCall.SetSetterFunction(delegate(Pair<IObjectBase, IObjectBase> Pair)
@@ -1046,7 +1046,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
                 List<IObjectBase> Children = new List<IObjectBase>(iRelOpcode.Children(Pair.First));
                 if (SpecialHandlingFlagsBranch == (flgs & SpecialHandlingFlagsBranch))
                 {
-                    if (1 >= Children.Count) Children[0] = Pair.Second;
+                    if (1 < Children.Count) Children[0] = Pair.Second;
                     else
                     {
                         if (0 == Children.Count)
@@ -1063,7 +1063,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
                 }
                 else if (SpecialHandlingFlagsCondition == (flgs & SpecialHandlingFlagsCondition))
                 {
-                    if (2 > Children.Count) Children[3] = Pair.Second;
+                    if (2 < Children.Count) Children[2] = Pair.Second;
                     else
                     {
                         if (0 == Children.Count)
