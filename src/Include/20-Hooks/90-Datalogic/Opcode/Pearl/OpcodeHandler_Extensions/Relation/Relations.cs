@@ -424,8 +424,8 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                 args, 0,
                 (relationName, relationArgs) =>
                 {
-                    IRelationAccessor iAccessor1 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Entry_Pre");
-                    IRelationAccessor iAccessor2 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Exit_Post");
+                    IRelationAccessor iAccessor1 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Entry_Pre", args[0]);
+                    IRelationAccessor iAccessor2 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Exit_Post", args[0]);
                     return initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Concatenate", args[0], iAccessor1, iAccessor2);
                 });
         }
@@ -736,7 +736,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                     return initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0],
                         new IRelationAccessor[]
                         {
-                            initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Hook_Post"),
+                            initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Hook_Post", args[0]),
                             initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode")
                         });
                 });
