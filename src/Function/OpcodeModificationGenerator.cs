@@ -18,8 +18,8 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
 
     public OpcodeModificationGenerator(Container src, Container target)
     {
-      this.OpcodeTools = new OpcodeTools(src, target);
       this.OpcodeSequenceGenerator = new OpcodeSequenceGenerator(src, target);
+      this.OpcodeTools = this.OpcodeSequenceGenerator.OpcodeTools;
       this.iGenKernelOpcodeModification = this.OpcodeTools.dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode_Modification");
       this.iDatKernelLength = this.OpcodeTools.dataKernel.DataAspect.GetDataAccessor<UInt64>("Length");
       this.iRelKernelOpcodeSequenceExecute = this.OpcodeTools.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Execute");

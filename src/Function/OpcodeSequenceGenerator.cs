@@ -13,7 +13,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
     private const string EntityTypeSequence = "torneTec_EIF_Opcode_Sequence";
     private const string GeneratorOpcode = "torneTec_EIF_Opcode";
     private readonly IEnumerable<IObjectBase> iEnErrorReturn = new IObjectBase[] { null };
-    private OpcodeTools OpcodeTools;
+    internal OpcodeTools OpcodeTools;
     private IDictionary<string, IGenerator<IObjectBase>> iGenElements = new Dictionary<string, IGenerator<IObjectBase>>();
 
     public OpcodeSequenceGenerator(Container Handle, Container Flags)

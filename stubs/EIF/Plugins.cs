@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TorneTec.Hbc.Data;
 using TorneTec.Hbc.Data.Helpers.Misc;
+using TorneTec.Hbc.Data.Helpers.RelationAccessor;
 using TorneTec.Hbc.Data.Management;
 
 namespace torneTec.EIF.Plugins
@@ -238,32 +239,24 @@ namespace torneTec.EIF.Plugins
 
     /// <summary>The first relation's children of the object and of every object reached from it through the second, recursively (each
     /// object once, depth first); top nodes and changes are the first relation's, under the object itself.</summary>
-    internal class RecursiveRelation : IRelationAccessor
+    internal class RecursiveRelation : DecoratorRelationAccessor
     {
-        private readonly IRelationAccessor first;
         private readonly IRelationAccessor second;
 
         internal RecursiveRelation(IRelationAccessor first, IRelationAccessor second)
         {
-            this.first = first;
+            Decorated = first;
             this.second = second;
         }
 
-        public IEnumerable<IObjectBase> TopNodes => first.TopNodes;
-        public IRelationAccessor InverseRelation => throw new NotSupportedException("RecursiveRelation has no inverse");
+        public override IRelationAccessor InverseRelation => throw new NotSupportedException("RecursiveRelation has no inverse");
 
-        public IEnumerable<IObjectBase> Children(IObjectBase parent)
+        public override IEnumerable<IObjectBase> Children(IObjectBase parent)
         {
             var visited = new List<IObjectBase>();
             Visit(parent, visited);
-            return visited.SelectMany(first.Children).Distinct().ToList();
+            return visited.SelectMany(Decorated.Children).Distinct().ToList();
         }
-
-        public IResult CanAdd(IEnumerable<IObjectBase> children, IObjectBase parent, IObjectBase follower) => first.CanAdd(children, parent, follower);
-        public IResult Add(IEnumerable<IObjectBase> children, IObjectBase parent, IObjectBase follower) => first.Add(children, parent, follower);
-        public IResult Set(IObjectBase parent, IEnumerable<IObjectBase> children) => first.Set(parent, children);
-        public IResult Remove(IObjectBase child, IObjectBase parent) => first.Remove(child, parent);
-        public IResult Clear(IObjectBase parent) => first.Clear(parent);
 
         private void Visit(IObjectBase iObject, List<IObjectBase> visited)
         {
@@ -327,24 +320,18 @@ namespace torneTec.EIF.Plugins
     }
 
     /// <summary>The top nodes and children of the relation that the predicate keeps; changes go to the relation.</summary>
-    internal class FilteredRelation : IRelationAccessor
+    internal class FilteredRelation : DecoratorRelationAccessor
     {
-        private readonly IRelationAccessor relation;
         private readonly Func<IObjectBase, bool> predicate;
 
         internal FilteredRelation(IRelationAccessor relation, Func<IObjectBase, bool> predicate)
         {
-            this.relation = relation;
+            Decorated = relation;
             this.predicate = predicate;
         }
 
-        public IEnumerable<IObjectBase> TopNodes => relation.TopNodes.Where(predicate).ToList();
-        public IRelationAccessor InverseRelation => throw new NotSupportedException("FilteredRelation has no inverse");
-        public IEnumerable<IObjectBase> Children(IObjectBase parent) => relation.Children(parent).Where(predicate).ToList();
-        public IResult CanAdd(IEnumerable<IObjectBase> children, IObjectBase parent, IObjectBase follower) => relation.CanAdd(children, parent, follower);
-        public IResult Add(IEnumerable<IObjectBase> children, IObjectBase parent, IObjectBase follower) => relation.Add(children, parent, follower);
-        public IResult Set(IObjectBase parent, IEnumerable<IObjectBase> children) => relation.Set(parent, children);
-        public IResult Remove(IObjectBase child, IObjectBase parent) => relation.Remove(child, parent);
-        public IResult Clear(IObjectBase parent) => relation.Clear(parent);
+        public override IEnumerable<IObjectBase> TopNodes => Decorated.TopNodes.Where(predicate).ToList();
+        public override IRelationAccessor InverseRelation => throw new NotSupportedException("FilteredRelation has no inverse");
+        public override IEnumerable<IObjectBase> Children(IObjectBase parent) => Decorated.Children(parent).Where(predicate).ToList();
     }
 }
