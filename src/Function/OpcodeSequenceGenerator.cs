@@ -199,18 +199,21 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
 
     /// <summary>
     /// Fills the sequence from its info at the address: assigns the info's parameters, runs its ActionValidate and ActionGenerate (generator.valid
-    /// must be left non-zero) and each sub-sequence info's ActionGenerate, then, for Prepare, Execute and Post in turn, calls the generator of each
-    /// element of each sub-sequence info with the address, the element's name and its arguments evaluated in that context. With an end address,
-    /// the bytes up to it are filled with NOP opcodes. Whatever is made is added to iEnElements.
+    /// must be non-zero after each; after the ActionValidate only when there is one) and each sub-sequence info's ActionGenerate, then, for
+    /// Prepare, Execute and Post in turn, calls the generator of each element of each sub-sequence info with the address, the element's name and
+    /// its arguments evaluated in that context. With an end address, the bytes up to it are filled with NOP opcodes. Whatever is made is added
+    /// to iEnElements.
     /// </summary>
     private bool Fill(IObjectBase iObjectSequence, IObjectBase iObjectSequenceInfo, UInt64 address, IList<string> arguments, List<IObjectBase> iEnElements, UInt64? addressEnd)
     {
       IFunctionProcessor iFunctionProcessor = new FunctionProcessorConcatenate(new FunctionProcessorStandard(), new FunctionProcessorValueContainer<ValueTypeUInt64>(true));
       IList<string> Parameter = this.OpcodeTools.iDatParameter.GetValue(iObjectSequenceInfo) ?? new List<string>();
+      string ActionValidate = this.OpcodeTools.iDatActionValidate.GetValue(iObjectSequenceInfo);
       if (arguments.Count < Parameter.Count
         || !ActionExpression<ValueTypeUInt64>.GetAction("opc.address = " + address.ToString()).Process(iFunctionProcessor, this.OpcodeTools.Flags)
         || !this.OpcodeTools.ProcessArguments(iFunctionProcessor, Parameter, arguments)
-        || !ActionExpression<ValueTypeUInt64>.GetAction(this.OpcodeTools.iDatActionValidate.GetValue(iObjectSequenceInfo)).Process(iFunctionProcessor, this.OpcodeTools.Flags)
+        || !ActionExpression<ValueTypeUInt64>.GetAction(ActionValidate).Process(iFunctionProcessor, this.OpcodeTools.Flags)
+        || (!string.IsNullOrEmpty(ActionValidate) && 0 == (int)this.OpcodeTools.ActionGeneratorValid.GetValue(iFunctionProcessor, this.OpcodeTools.Flags))
         || !ActionExpression<ValueTypeUInt64>.GetAction(this.OpcodeTools.iDatActionGenerate.GetValue(iObjectSequenceInfo)).Process(iFunctionProcessor, this.OpcodeTools.Flags)
         || 0 == (int)this.OpcodeTools.ActionGeneratorValid.GetValue(iFunctionProcessor, this.OpcodeTools.Flags))
       {

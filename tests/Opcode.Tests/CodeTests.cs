@@ -33,6 +33,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Tests
         public void DecodeStopsAtUnknownBytesAndAtABreakPoint()
         {
             Assert.Equal("0010  LDI   2  1A05", Text(start.Decode(0x10, Bytes("1A05E0001A05"))));
+            Assert.Equal("0010  LDI   2  1A05", Text(start.Decode(0x10, Bytes("1A051A"))));
             Assert.Equal("0010  LDI   2  1A05 | 0012  NOP   2  0000", Text(start.Decode(0x10, Bytes("1A0500001A05"), 0x14)));
             Assert.Equal(new IObjectBase[] { null }, start.OpcodeGenerator.GenerateMultiple(1, 0x10UL, Bytes("E000"), 0UL));
         }

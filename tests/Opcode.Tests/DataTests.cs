@@ -146,18 +146,20 @@ namespace torneTec.EIF.Datamanager.Opcode.Tests
             IObjectBase b = start.Encode(0xB0, "NOP"), c = start.Encode(0xC0, "NOP"), d = start.Encode(0xD0, "NOP");
             IObjectBase plain = Flagged(OpcodeFlags.None), skip = Flagged(OpcodeFlags.Skip), branch = Flagged(OpcodeFlags.BranchConditional);
             IObjectBase call = Flagged(OpcodeFlags.BranchCall | OpcodeFlags.BranchCallLocal), skipBranch = Flagged(OpcodeFlags.Skip | OpcodeFlags.BranchConditional);
+            IObjectBase relinked = Flagged(OpcodeFlags.None), beq = start.Encode(0x40, "BEQ", "4");
             start.Management.GetRelationAccessor("torneTec_EIF_Opcode", start.Handle).Add(b, skip);
 
             var results = new[]
             {
-                Set("OpcodeNext", plain, b),
-                Set("OpcodeNextPositive", branch, c), Set("OpcodeNextNegative", branch, b),
+                Set("OpcodeNext", plain, b), Set("OpcodeNextExecution", plain, c), Set("OpcodeNextExecution", relinked, b), Set("OpcodeNext", relinked, d),
+                Set("OpcodeNextPositive", branch, c), Set("OpcodeNextNegative", branch, b), Set("OpcodeNextPositive", beq, c), Set("OpcodeNextNegative", beq, b),
                 Set("OpcodeNextCall", call, c), Set("OpcodeNextContinuous", call, b),
                 Set("OpcodeNextContinuous", skipBranch, d), Set("OpcodeNextNegative", skipBranch, b), Set("OpcodeNextPositive", skipBranch, c),
             };
 
             Assert.All(results, result => Assert.Same(Result.Success, result));
-            Assert.Equal(new[] { "B0 B0 - - - -", "B0 - - - - -", "B0 B0 C0 B0 - -", "B0 B0 - - C0 B0", "B0 - C0 B0 - D0" }, new[] { plain, skip, branch, call, skipBranch }.Select(Links));
+            Assert.Equal(new[] { "C0 C0 - - - -", "D0 D0 - - - -", "B0 - - - - -", "B0 B0 C0 B0 - -", "B0 B0 C0 B0 - -", "B0 B0 - - C0 B0", "B0 - C0 B0 - D0" },
+                new[] { plain, relinked, skip, branch, beq, call, skipBranch }.Select(Links));
         }
 
         [Fact]

@@ -194,6 +194,16 @@ namespace torneTec.EIF.Datamanager.Opcode.Tests
                 ("Opcode_SubSequence_Element_Info_Post", "_SubSequence_Element_Info") };
             var wrongTopNodes = entityTypes.Where(row => Ask("torneTec_EIF_" + row.Item1, relation => Show(relation.TopNodes)) != Show(Kernel("torneTec_EIF_Opcode" + row.Item2 + "Entities").TopNodes)).ToList();
             Assert.True(wrongTopNodes.Count == 0, string.Join("\n", wrongTopNodes));
+
+            // Asked first on a new host, Opcode_Last and Modification2Opcode_Hook_Post build the opcode relation they are made of for its Handle.
+            var fresh = new Start();
+            IRelationAccessor last = fresh.Management.GetRelationAccessor("torneTec_EIF_Opcode_Last", fresh.Handle);
+            IRelationAccessor hookPost = fresh.Management.GetRelationAccessor("torneTec_EIF_Opcode_Modification2Opcode_Hook_Post", fresh.Handle);
+            fresh.DefineOpcodeSet();
+            IObjectBase nop = fresh.Encode(0, "NOP"), ret = fresh.Encode(2, "RET");
+            fresh.Host.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode").Add(ret, nop);
+            fresh.Host.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Hook_Post").Add(nop, ret);
+            Assert.Equal(new[] { ret, ret }, new[] { last.Children(nop).Single(), hookPost.Children(ret).Single() });
         }
 
         private string Ask(string name, Func<IRelationAccessor, string> question)

@@ -61,6 +61,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Tests
         [Fact]
         public void SequenceErrorsGiveTheErrorReturnAndLeaveNothingLive()
         {
+            start.SequenceInfo("JUMPTO", "generator.valid = 1", "generator.valid = a < 0x800", new[] { "a" }, ("Execute", "torneTec_EIF_Opcode", "JMP", new[] { "a" }));
             int liveSequences = Live("torneTec_EIF_Opcode_Sequence"), liveOpcodes = Live("torneTec_EIF_Opcode");
 
             Assert.Null(sequences.Generate(0x100UL, "NOPE", new List<object>()));
@@ -68,6 +69,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Tests
             Assert.Null(sequences.Generate(0x100UL, "LOAD", new List<object> { "3", "1" }));
             Assert.Null(sequences.Generate(0x100UL, "LOAD", new List<object> { 30UL, 1UL }));
             Assert.Null(sequences.Generate(0x100UL, "LOAD", new List<object> { 3UL, 255UL }));
+            Assert.Null(sequences.Generate(0x350UL, "JUMPTO", new List<object> { 0x900UL }));
             Assert.Equal((liveSequences, liveOpcodes), (Live("torneTec_EIF_Opcode_Sequence"), Live("torneTec_EIF_Opcode")));
         }
 
@@ -123,6 +125,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Tests
             var load = sequences.Generate("LOAD", (IEnumerable<object>)new List<object> { 1UL, 2UL });
             int liveInfos = Live("torneTec_EIF_Opcode_Sequence_Info"), liveOpcodes = Live("torneTec_EIF_Opcode");
 
+            Assert.Same(Result.Success, Insertion((0xC00, 0x40)).CanAdd(new[] { load }, anchor, null));
             Assert.Same(Result.Error, Insertion((0x700, 4), (0xB00, 5)).Add(new[] { load }, anchor, null));
             Assert.Same(Result.Error, Insertion().Add(new[] { load }, anchor, null));
             Assert.Equal("", Modifications(anchor));

@@ -49,6 +49,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
         private IDataAccessor<UInt64> iDatLength;
         private IDataAccessor<UInt64> iDatLengthClient;
         private IDataAccessor<UInt32> iDatFlags;
+        private IDataAccessor<UInt32> iDatFlagsClient;
         private IDataAccessor<IList<Byte>> iDatCode;
         private IDataAccessor<Bool3> datIsDeleted;
         private IDataAccessor<String> iDatAction;
@@ -159,6 +160,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             iDatLengthClient = dataManagement.DataAspect.GetDataAccessor<UInt64>(Data.OpcodeDataNames.Common.ATTRIBUTE_LENGTH);
             iDatCode = dataKernel.DataAspect.GetDataAccessor<IList<Byte>>(Data.OpcodeDataNames.Common.ATTRIBUTE_CODE);
             iDatFlags = dataKernel.DataAspect.GetDataAccessor<UInt32>(Data.OpcodeDataNames.Common.ATTRIBUTE_FLAGS);
+            iDatFlagsClient = dataManagement.DataAspect.GetDataAccessor<UInt32>(Data.OpcodeDataNames.Common.ATTRIBUTE_FLAGS);
             iDatAction = dataKernel.DataAspect.GetDataAccessor<String>(Data.OpcodeDataNames.Common.ATTRIBUTE_ACTION);
             iDatActionPrepare = dataKernel.DataAspect.GetDataAccessor<String>(Data.OpcodeDataNames.Common.ATTRIBUTE_ACTION_PREPARE);
             iDatActionExecute = dataKernel.DataAspect.GetDataAccessor<String>(Data.OpcodeDataNames.Common.ATTRIBUTE_ACTION_EXECUTE);
@@ -883,7 +885,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             AccessorOpcodeNext.SetSetterFunction(delegate(Pair<IObjectBase, IObjectBase> Pair)
             {
                 List<IObjectBase> Children = new List<IObjectBase>(iRelOpcode.Children(Pair.First));
-                if (1 < Children.Count) Children[0] = Pair.Second;
+                if (0 < Children.Count) Children[0] = Pair.Second;
                 else Children.Add(Pair.Second);
                 return iRelOpcode.Set(Pair.First, Children);
             });
@@ -896,16 +898,16 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             OpcodeFlags SpecialHandlingFlags = OpcodeFlags.Skip | OpcodeFlags.SkipSequence;
             AccessorOpcodeNextExecution.SetGetterFunction(delegate(IObjectBase iObject)
             {
-                OpcodeFlags flgs = (OpcodeFlags)iDatFlags.GetValue(iObject);
+                OpcodeFlags flgs = (OpcodeFlags)iDatFlagsClient.GetValue(iObject);
                 if ((flgs & SpecialHandlingFlags) != 0) return null;
                 return iRelOpcode.Children(iObject).FirstOrDefault();
             });
             AccessorOpcodeNextExecution.SetSetterFunction(delegate(Pair<IObjectBase, IObjectBase> Pair)
             {
-                OpcodeFlags flgs = (OpcodeFlags)iDatFlags.GetValue(Pair.First);
+                OpcodeFlags flgs = (OpcodeFlags)iDatFlagsClient.GetValue(Pair.First);
                 if ((flgs & SpecialHandlingFlags) != 0) return Result.Error;
                 List<IObjectBase> Children = new List<IObjectBase>(iRelOpcode.Children(Pair.First));
-                if (1 < Children.Count) Children[0] = Pair.Second;
+                if (0 < Children.Count) Children[0] = Pair.Second;
                 else Children.Add(Pair.Second);
                 return iRelOpcode.Set(Pair.First, Children);
             });
@@ -918,13 +920,13 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             OpcodeFlags SpecialHandlingFlags = OpcodeFlags.BranchConditional;
             AccessorOpcodeNext.SetGetterFunction(delegate(IObjectBase iObject)
             {
-                OpcodeFlags flgs = (OpcodeFlags)iDatFlags.GetValue(iObject);
+                OpcodeFlags flgs = (OpcodeFlags)iDatFlagsClient.GetValue(iObject);
                 if ((flgs & SpecialHandlingFlags) == 0) return null;
                 return iRelOpcode.Children(iObject).ElementAtOrDefault(1);
             });
             AccessorOpcodeNext.SetSetterFunction(delegate(Pair<IObjectBase, IObjectBase> Pair)
             {
-                OpcodeFlags flgs = (OpcodeFlags)iDatFlags.GetValue(Pair.First);
+                OpcodeFlags flgs = (OpcodeFlags)iDatFlagsClient.GetValue(Pair.First);
                 if ((flgs & SpecialHandlingFlags) == 0) return Result.Error;
                 List<IObjectBase> Children = new List<IObjectBase>(iRelOpcode.Children(Pair.First));
                 if (2 < Children.Count) Children[1] = Pair.Second;
@@ -959,13 +961,13 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             OpcodeFlags SpecialHandlingFlags = OpcodeFlags.BranchConditional;
             AccessorOpcodeNext.SetGetterFunction(delegate(IObjectBase iObject)
             {
-                OpcodeFlags flgs = (OpcodeFlags)iDatFlags.GetValue(iObject);
+                OpcodeFlags flgs = (OpcodeFlags)iDatFlagsClient.GetValue(iObject);
                 if ((flgs & SpecialHandlingFlags) == 0) return null;
                 return iRelOpcode.Children(iObject).ElementAtOrDefault(0);
             });
             AccessorOpcodeNext.SetSetterFunction(delegate(Pair<IObjectBase, IObjectBase> Pair)
             {
-                OpcodeFlags flgs = (OpcodeFlags)iDatFlags.GetValue(Pair.First);
+                OpcodeFlags flgs = (OpcodeFlags)iDatFlagsClient.GetValue(Pair.First);
                 if ((flgs & SpecialHandlingFlags) == 0) return Result.Error;
                 List<IObjectBase> Children = new List<IObjectBase>(iRelOpcode.Children(Pair.First));
                 if (2 < Children.Count) Children[0] = Pair.Second;
@@ -1001,13 +1003,13 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             OpcodeFlags SpecialHandlingFlags = OpcodeFlags.BranchCall | OpcodeFlags.BranchCallLocal;
             AccessorOpcodeNextCall.SetGetterFunction(delegate(IObjectBase iObject)
             {
-                OpcodeFlags flgs = (OpcodeFlags)iDatFlags.GetValue(iObject);
+                OpcodeFlags flgs = (OpcodeFlags)iDatFlagsClient.GetValue(iObject);
                 if (SpecialHandlingFlags != (flgs & SpecialHandlingFlags)) return null;
                 return iRelOpcode.Children(iObject).ElementAtOrDefault(1);
             });
             AccessorOpcodeNextCall.SetSetterFunction(delegate(Pair<IObjectBase, IObjectBase> Pair)
             {
-                OpcodeFlags flgs = (OpcodeFlags)iDatFlags.GetValue(Pair.First);
+                OpcodeFlags flgs = (OpcodeFlags)iDatFlagsClient.GetValue(Pair.First);
                 if (SpecialHandlingFlags != (flgs & SpecialHandlingFlags)) return Result.Error;
                 List<IObjectBase> Children = new List<IObjectBase>(iRelOpcode.Children(Pair.First));
                 if (1 < Children.Count) Children[1] = Pair.Second;
@@ -1033,7 +1035,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             OpcodeFlags SpecialHandlingFlagsCondition = OpcodeFlags.BranchConditional | OpcodeFlags.Skip;
             AccessorOpcodeNextCall.SetGetterFunction(delegate(IObjectBase iObject)
             {
-                OpcodeFlags flgs = (OpcodeFlags)iDatFlags.GetValue(iObject);
+                OpcodeFlags flgs = (OpcodeFlags)iDatFlagsClient.GetValue(iObject);
                 if (SpecialHandlingFlagsBranch == (flgs & SpecialHandlingFlagsBranch))
                     return iRelOpcode.Children(iObject).ElementAtOrDefault(0);
                 else if (SpecialHandlingFlagsCondition == (flgs & SpecialHandlingFlagsCondition))
@@ -1042,7 +1044,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             });
             AccessorOpcodeNextCall.SetSetterFunction(delegate(Pair<IObjectBase, IObjectBase> Pair)
             {
-                OpcodeFlags flgs = (OpcodeFlags)iDatFlags.GetValue(Pair.First);
+                OpcodeFlags flgs = (OpcodeFlags)iDatFlagsClient.GetValue(Pair.First);
                 List<IObjectBase> Children = new List<IObjectBase>(iRelOpcode.Children(Pair.First));
                 if (SpecialHandlingFlagsBranch == (flgs & SpecialHandlingFlagsBranch))
                 {

@@ -94,11 +94,10 @@ namespace torneTec.EIF.Tools.Opcode
         {
             var access = handle.Get<Access>();
             var kernel = handle.Get<Access>("DataKernel");
-            var areas = handle.Get<IDictionary<ulong, ulong>>(FreeCodeAreas) ?? new Dictionary<ulong, ulong>();
             var modifications = kernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_ModificationEntities");
             var iDatAddress = access.DataAspect.GetDataAccessor<ulong>("Address");
             iDatLength = access.DataAspect.GetDataAccessor<ulong>("Length");
-            FreeCodeAreasFunctor = () => Free(areas, modifications.TopNodes.Select(m => (iDatAddress.GetValue(m), iDatLength.GetValue(m))));
+            FreeCodeAreasFunctor = () => Free(handle.Get<IDictionary<ulong, ulong>>(FreeCodeAreas) ?? new Dictionary<ulong, ulong>(), modifications.TopNodes.Select(m => (iDatAddress.GetValue(m), iDatLength.GetValue(m))));
             iRelOpcodeSequenceHookPre = access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Hook_Pre", handle);
             iRelOpcodeSequenceHookPost = access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Hook_Post", handle);
             iRelOpcodeSequenceExecute = access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Execute", handle);

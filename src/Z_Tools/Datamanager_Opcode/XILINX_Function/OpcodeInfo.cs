@@ -182,7 +182,8 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
         {
         foreach (OpcodeInfoCacheElement OpcodeInfoCacheElement in CacheElements)
           {
-          if ((  Code[offsetNew]
+          if (   offsetNew < Code.Count
+              && (  Code[offsetNew]
                & OpcodeInfoCacheElement.Mask
                )
               == OpcodeInfoCacheElement.Value

@@ -118,8 +118,8 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                         args[0],
                         initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_OpcodeEntities"),
                         initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_HeadEntities",
-                            initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode"),
-                            initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode")));
+                            initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode", args[0]),
+                            initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode", args[0])));
                 });
         }
 
@@ -737,7 +737,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                         new IRelationAccessor[]
                         {
                             initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Hook_Post", args[0]),
-                            initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode")
+                            initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode", args[0])
                         });
                 });
         }
