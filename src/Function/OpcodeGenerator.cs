@@ -131,7 +131,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
             var Action = ActionExpression<ValueTypeUInt64>.GetAction(Arguments);
             if (!Action.Process(iFunctionProcessorOpcode, this.OpcodeTools.Flags))
             {
-              DeleteOpcodes(new List<IObjectBase>() { iObjectOpcodeCodeKernel, iObjectOpcodeCopy });
+              DeleteOpcodes(dictOpcodes.Values.Concat(new List<IObjectBase>() { iObjectOpcodeCodeKernel, iObjectOpcodeCopy }));
               return this.iEnErrorReturn;
             }
 
@@ -139,12 +139,12 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
 
             if (!valueValid)
             {
-              DeleteOpcodes(new List<IObjectBase>() { iObjectOpcodeCodeKernel, iObjectOpcodeCopy });
+              DeleteOpcodes(dictOpcodes.Values.Concat(new List<IObjectBase>() { iObjectOpcodeCodeKernel, iObjectOpcodeCopy }));
               return this.iEnErrorReturn;
             }
             if (0 == (int)valueValid)
             {
-              DeleteOpcodes(new List<IObjectBase>() { iObjectOpcodeCodeKernel, iObjectOpcodeCopy });
+              DeleteOpcodes(dictOpcodes.Values.Concat(new List<IObjectBase>() { iObjectOpcodeCodeKernel, iObjectOpcodeCopy }));
               return this.iEnErrorReturn;
             }
           }
@@ -152,7 +152,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
           var ActionGenerate = ActionExpression<ValueTypeUInt64>.GetAction(Arguments);
           if (!ActionGenerate.Process(iFunctionProcessorOpcode, this.OpcodeTools.Flags))
           {
-            DeleteOpcodes(new List<IObjectBase>() { iObjectOpcodeCodeKernel, iObjectOpcodeCopy });
+            DeleteOpcodes(dictOpcodes.Values.Concat(new List<IObjectBase>() { iObjectOpcodeCodeKernel, iObjectOpcodeCopy }));
             return this.iEnErrorReturn;
           }
 
@@ -348,7 +348,11 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
       }
       var Code = this.OpcodeTools.iDatKernelCode.GetValue(iObjectOpcodeCode);
 
-      this.OpcodeTools.ProcessArguments(iFunctionProcessor, this.OpcodeTools.iDatParameter.GetValue(iObjectOpcode), Arguments);
+      if (!this.OpcodeTools.ProcessArguments(iFunctionProcessor, this.OpcodeTools.iDatParameter.GetValue(iObjectOpcode), Arguments))
+      {
+        this.OpcodeTools.iDatKernelCode.SetValue(iObjectOpcodeCode, Code);
+        return this.iEnErrorReturn;
+      }
 
       string ActionString;
       ActionString = this.OpcodeTools.iDatActionValidate.GetValue(iObjectOpcode);
@@ -377,7 +381,11 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
 
       ActionString = this.OpcodeTools.iDatActionGenerate.GetValue(iObjectOpcode);
       var ActionGenerate = ActionExpression<ValueTypeUInt64>.GetAction(ActionString);
-      ActionGenerate.Process(iFunctionProcessor, this.OpcodeTools.Flags);
+      if (!ActionGenerate.Process(iFunctionProcessor, this.OpcodeTools.Flags))
+      {
+        this.OpcodeTools.iDatKernelCode.SetValue(iObjectOpcodeCode, Code);
+        return this.iEnErrorReturn;
+      }
 
       result.Add(iObjectOpcode);
       return result;
@@ -414,7 +422,11 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
 
       this.OpcodeTools.iDatKernelCode.SetValue(iObjectOpcodeCode, new List<byte>(this.OpcodeTools.iDatKernelCode.GetValue(iObjectOpcodeInfo)));
 
-      this.OpcodeTools.ProcessArguments(iFunctionProcessor, this.OpcodeTools.iDatParameter.GetValue(iObjectOpcodeCurrent), Arguments);
+      if (!this.OpcodeTools.ProcessArguments(iFunctionProcessor, this.OpcodeTools.iDatParameter.GetValue(iObjectOpcodeCurrent), Arguments))
+      {
+        this.DeleteOpcodes(new List<IObjectBase>() { iObjectOpcodeCode, iObjectOpcodeCurrent });
+        return this.iEnErrorReturn;
+      }
 
       string ActionString;
       ActionString = this.OpcodeTools.iDatActionValidate.GetValue(iObjectOpcodeCurrent);
@@ -438,7 +450,11 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
 
       ActionString = this.OpcodeTools.iDatActionGenerate.GetValue(iObjectOpcodeCurrent);
       var ActionGenerate = ActionExpression<ValueTypeUInt64>.GetAction(ActionString);
-      ActionGenerate.Process(iFunctionProcessor, this.OpcodeTools.Flags);
+      if (!ActionGenerate.Process(iFunctionProcessor, this.OpcodeTools.Flags))
+      {
+        this.DeleteOpcodes(new List<IObjectBase>() { iObjectOpcodeCode, iObjectOpcodeCurrent });
+        return this.iEnErrorReturn;
+      }
 
       result.Add(iObjectOpcodeCurrent);
 
@@ -457,7 +473,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
 
       if ((Flags & (DBM.Flags.REPEAT_UNTIL)) != 0)
       {
-        UInt64 addressOffset = this.OpcodeTools.iDatAddress.GetValue(iObjectOpcode) - address;
+        UInt64 addressOffset = address - this.OpcodeTools.iDatAddress.GetValue(iObjectOpcode);
         IObjectBase iObjectOpcodeCopy = this.OpcodeTools.iGenKernelOpcode.Generate(iObjectOpcode);
         this.OpcodeTools.iDatKernelAddress.SetValue(iObjectOpcodeCopy, address);
         IEnumerable<UInt64> nextAddress = this.OpcodeTools.iDatAddressNext.GetValue(iObjectOpcode);

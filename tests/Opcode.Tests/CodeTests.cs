@@ -3,6 +3,7 @@ using System.Linq;
 using torneTec.EIF.Datamanager.Opcode.Example;
 using TorneTec.Hbc.Data;
 using Xunit;
+using OpcodeFlags = torneTec.EIF.Dataobject.Definitions.Opcode.Flags;
 
 namespace torneTec.EIF.Datamanager.Opcode.Tests
 {
@@ -20,6 +21,14 @@ namespace torneTec.EIF.Datamanager.Opcode.Tests
         private string Text(IEnumerable<IObjectBase> opcodes) => string.Join(" | ", opcodes.Select(o => o == null ? "null" : start.Describe(o)));
 
         private IList<byte> Code(IObjectBase opcode) => start.Get<IList<byte>>("Code", opcode);
+
+        /// <summary>Infos without a validation: BAD 5aaa, whose generate action fails after writing the code, and SET 6aaa.</summary>
+        private void DefineUnvalidatedInfos()
+        {
+            var format = start.Generator("torneTec_EIF_Opcode_Format").Generate("F16U", new List<byte> { 0xF0, 0x00 }, (byte)16, "", "");
+            start.Info("BAD", new byte[] { 0x50, 0x00 }, OpcodeFlags.autoIncrement, format, "", "opc = a; opc.address.next = max(opc.address + 2)", "", "a");
+            start.Info("SET", new byte[] { 0x60, 0x00 }, OpcodeFlags.autoIncrement, format, "", "opc = a", "", "a");
+        }
 
         [Fact]
         public void DecodeGivesOneOpcodePerInstructionUpToTheFirstThatStopsIt()
@@ -60,8 +69,11 @@ namespace torneTec.EIF.Datamanager.Opcode.Tests
         [Fact]
         public void EncodeFailsOnAFailedValidationOrAnUnknownName()
         {
+            DefineUnvalidatedInfos();
             Assert.Null(start.Encode(0x20, "LDI", "16", "0"));
             Assert.Null(start.Encode(0x20, "XYZ"));
+            Assert.Null(start.Encode(0x20, "BAD", "5"));
+            Assert.Null(start.Encode(0x20, "SET", "5 +"));
             Assert.Empty(start.Host.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_OpcodeEntities").TopNodes);
         }
 
@@ -77,6 +89,12 @@ namespace torneTec.EIF.Datamanager.Opcode.Tests
             Assert.Equal(new byte[] { 0x1A, 0x05 }, Code(opcodes[1]));
             Assert.Null(start.OpcodeGenerator.Generate(opcodes[1], new List<string> { "99", "7" }));
             Assert.Equal(new byte[] { 0x1A, 0x05 }, Code(opcodes[1]));
+
+            DefineUnvalidatedInfos();
+            var unvalidated = start.Decode(0, Bytes("50006000"));
+            Assert.Null(start.OpcodeGenerator.Generate(unvalidated[0], new List<string> { "5" }));
+            Assert.Equal(new byte[] { 0x50, 0x00 }, Code(unvalidated[0]));
+            Assert.Null(start.OpcodeGenerator.Generate(unvalidated[1], new List<string> { "5 +" }));
         }
 
         [Fact]
@@ -93,6 +111,9 @@ namespace torneTec.EIF.Datamanager.Opcode.Tests
             Assert.Equal(new ulong[] { 0x44 }, start.Get<IList<ulong>>("AddressNext", copies[1]));
             Assert.Equal(new[] { copies[1], copies[2] }, copies.Take(2).Select(c => opcodeRelation.Children(c).Single()));
             Assert.Equal(0x10UL, start.Get<ulong>("Address", opcodes[0]));
+
+            var copy = new Function.OpcodeGenerator(start.Handle, start.Flags).Generate(opcodes[1], 0x60UL).Single();
+            Assert.Equal(new ulong[] { 0x62 }, start.Get<IList<ulong>>("AddressNext", copy));
         }
 
         [Fact]

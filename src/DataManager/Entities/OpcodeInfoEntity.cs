@@ -116,7 +116,9 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
                 var children = this.relOpcodeParameter.Children(obj).ToList();
                 for (var i = 0; i < children.Count; i++)
                 {
-                    this.datIsDeleted.SetValue(children[i], torneTec.Common.Foundation.FundamentalTypes.Bool3.True);
+                    var result = this.datIsDeleted.SetValue(children[i], torneTec.Common.Foundation.FundamentalTypes.Bool3.True);
+                    if (result != TorneTec.Hbc.Data.Helpers.Misc.Result.Success)
+                        return result;
                 }
                 return this.datIsDeleted.SetValue(obj, torneTec.Common.Foundation.FundamentalTypes.Bool3.True);
             }

@@ -321,7 +321,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
                 = new SimpleDecoratorDataAccessor<IList<ulong>>(iDatAddressNextPositive);
             AddressNextPositive.SetGetterFunction(delegate(IObjectBase iObjectBase)
             {
-                return iDatAddressNextPositive.GetValue(GetOpcodeCondition(iObjectBase));
+                return iDatAddressNextPositive.GetValue(GetOpcodeCondition(iObjectBase)) ?? EmptyList;
             });
             AddressNextPositive.SettableFunction = SettableFunctions.ReadOnly;
 
@@ -517,7 +517,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             AddressMemRead.SetGetterFunction(delegate(IObjectBase iObject)
             {
                 IObjectBase Access = iRelOpcodeAccessMemRead.Children(iObject).LastOrDefault();
-                if (iObject == null)
+                if (Access == null)
                     throw new MissingMemberException();
 
                 OpcodeTools.OpcodeAccessFlags flags = (OpcodeTools.OpcodeAccessFlags)iDatFlags.GetValue(Access);
@@ -558,7 +558,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             AddressMemWrite.SetGetterFunction(delegate(IObjectBase iObject)
             {
                 IObjectBase Access = iRelOpcodeAccessMemWrite.Children(iObject).LastOrDefault();
-                if (iObject == null)
+                if (Access == null)
                     throw new MissingMemberException();
 
                 OpcodeTools.OpcodeAccessFlags flags = (OpcodeTools.OpcodeAccessFlags)iDatFlags.GetValue(Access);
@@ -598,7 +598,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             SizeMemRead.SetGetterFunction(delegate(IObjectBase iObject)
             {
                 IObjectBase Access = iRelOpcodeAccessMemRead.Children(iObject).LastOrDefault();
-                if (iObject == null)
+                if (Access == null)
                     throw new MissingMemberException();
 
                 OpcodeTools.OpcodeAccessFlags flags = (OpcodeTools.OpcodeAccessFlags)iDatFlags.GetValue(Access);
@@ -639,7 +639,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             SizeMemWrite.SetGetterFunction(delegate(IObjectBase iObject)
             {
                 IObjectBase Access = iRelOpcodeAccessMemWrite.Children(iObject).LastOrDefault();
-                if (iObject == null)
+                if (Access == null)
                     throw new MissingMemberException();
 
                 OpcodeTools.OpcodeAccessFlags flags = (OpcodeTools.OpcodeAccessFlags)iDatFlags.GetValue(Access);

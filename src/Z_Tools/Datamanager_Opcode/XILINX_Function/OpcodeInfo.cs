@@ -236,7 +236,10 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
              && Code[offset] == OpcodeInfoCacheElement.Value
              )
             {
-            StoreOpcodeInfo(Code, Mask, offset + 1, iObjectBaseOpcodeInfo, OpcodeInfoCacheElement.Slaves);
+            if (offset < Code.Count - 1)
+              StoreOpcodeInfo(Code, Mask, offset + 1, iObjectBaseOpcodeInfo, OpcodeInfoCacheElement.Slaves);
+            else
+              OpcodeInfoCacheElement.iObjectOpcodeInfo = iObjectBaseOpcodeInfo;
             return;
             }
           }

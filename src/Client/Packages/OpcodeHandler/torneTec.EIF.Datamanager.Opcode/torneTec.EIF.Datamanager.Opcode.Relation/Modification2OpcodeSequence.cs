@@ -115,7 +115,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                                 addressInsertedCandidate = addressCurrentBlock;
                             }
 
-                            if (remainingSize > 4)
+                            if (remainingSize >= 4)
                             {
                                 // create modification member
                                 opcode2Modify = iGenOpcodeModification.Generate(parent2Modify, ecbSequence, addressInsertedCandidate);
