@@ -60,7 +60,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
         addressNext = this.OpcodeTools.iDatAddressEnd.GetValue(iObjectOpcode) + 1;
         offset += (int)(addressNext - address);
         address = addressNext;
-        if ((((int)Flags & (int)(DBM.Flags.autoIncrement)) == 0) && (((int)Flags & (int)(DBM.Flags.deterministc | DBM.Flags.SideEffect | DBM.Flags.BoundaryTesting)) != 0))
+        if (((Flags & DBM.Flags.autoIncrement) == 0) && ((Flags & (DBM.Flags.deterministc | DBM.Flags.SideEffect | DBM.Flags.BoundaryTesting)) != 0))
           return outputOpcodes;
       }
 
@@ -79,19 +79,19 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
         string name = this.OpcodeTools.iDatName.GetValue(iObjectOpcode);
         flags = (DBM.Flags)this.OpcodeTools.iDatFlags.GetValue(iObjectOpcode);
         addressOffset = addressCurrent - this.OpcodeTools.iDatAddress.GetValue(iObjectOpcode);
-        if ((((int)flags) & (int)(DBM.Flags.REPEAT_UNTIL)) != 0)
+        if ((flags & DBM.Flags.REPEAT_UNTIL) != 0)
         {
           iObjectOpcodeCopy = this.OpcodeTools.iGenKernelOpcode.Generate(iObjectOpcode);
           this.OpcodeTools.iDatKernelAddress.SetValue(iObjectOpcodeCopy, addressCurrent);
           
           this.OpcodeTools.iRelKernelOpcode2OpcodeCode.Add(this.OpcodeTools.iRelKernelOpcode2OpcodeCode.Children(iObjectOpcode), iObjectOpcodeCopy);
-          if ((((int)flags) & (int)(DBM.Flags.RIPE_STEAL)) == 0)
+          if ((flags & DBM.Flags.RIPE_STEAL) == 0)
           {
             IList<UInt64> nextAddress = this.OpcodeTools.iDatAddressNext.GetValue(iObjectOpcode);
             IList<UInt64> nextAddressNew = new List<UInt64>();
-            foreach (UInt64 adressNext in nextAddress)
+            foreach (UInt64 addressNext in nextAddress)
             {
-              nextAddressNew.Add(adressNext + addressOffset);
+              nextAddressNew.Add(addressNext + addressOffset);
             }
             this.OpcodeTools.iDatAddressNext.SetValue(iObjectOpcodeCopy, nextAddressNew);
             dictOpcodes.Add(iObjectOpcode, iObjectOpcodeCopy);
@@ -103,9 +103,9 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
             addressCurrent = this.OpcodeTools.iDatAddressEnd.GetValue(iObjectOpcodeCopy) + 1;
           }
         }
-        else if ((((int)flags) & (int)(DBM.Flags.IOLL_BLOCK)) != 0)
+        else if ((flags & DBM.Flags.IOLL_BLOCK) != 0)
         {
-          if ((((int)flags) & (int)(DBM.Flags.RIPE_STEAL)) != 0 && (((int)flags) & (int)(DBM.Flags.ACTIVE)) == 0)
+          if ((flags & DBM.Flags.RIPE_STEAL) != 0 && (flags & DBM.Flags.ACTIVE) == 0)
           {
             DeleteOpcodes(dictOpcodes.Values);
             return this.iEnErrorReturn;
@@ -123,12 +123,12 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
           this.OpcodeTools.iRelKernelOpcode2OpcodeCode.Add(iObjectOpcodeCodeKernel, iObjectOpcodeCopy);
           this.OpcodeTools.iRelKernelOpcodeCode2OpcodeInfo.Add(iObjectOpcodeInfoKernel, iObjectOpcodeCodeKernel);
           this.OpcodeTools.iDatKernelAddress.SetValue(iObjectOpcodeCopy, addressCurrent);
-          string Arguments;
+          string ActionString;
 
-          Arguments = this.OpcodeTools.iDatActionValidate.GetValue(iObjectOpcodeCopy);
-          if ("" != Arguments)
+          ActionString = this.OpcodeTools.iDatActionValidate.GetValue(iObjectOpcodeCopy);
+          if ("" != ActionString)
           {
-            var Action = ActionExpression<ValueTypeUInt64>.GetAction(Arguments);
+            var Action = ActionExpression<ValueTypeUInt64>.GetAction(ActionString);
             if (!Action.Process(iFunctionProcessorOpcode, this.OpcodeTools.Flags))
             {
               DeleteOpcodes(dictOpcodes.Values.Concat(new List<IObjectBase>() { iObjectOpcodeCodeKernel, iObjectOpcodeCopy }));
@@ -148,27 +148,27 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
               return this.iEnErrorReturn;
             }
           }
-          Arguments = this.OpcodeTools.iDatActionGenerate.GetValue(iObjectOpcodeCopy);
-          var ActionGenerate = ActionExpression<ValueTypeUInt64>.GetAction(Arguments);
+          ActionString = this.OpcodeTools.iDatActionGenerate.GetValue(iObjectOpcodeCopy);
+          var ActionGenerate = ActionExpression<ValueTypeUInt64>.GetAction(ActionString);
           if (!ActionGenerate.Process(iFunctionProcessorOpcode, this.OpcodeTools.Flags))
           {
             DeleteOpcodes(dictOpcodes.Values.Concat(new List<IObjectBase>() { iObjectOpcodeCodeKernel, iObjectOpcodeCopy }));
             return this.iEnErrorReturn;
           }
 
-          if ((((int)flags) & (int)(DBM.Flags.RIPE_STEAL)) == 0)
+          if ((flags & DBM.Flags.RIPE_STEAL) == 0)
           {
             IList<UInt64> nextAddress = this.OpcodeTools.iDatAddressNext.GetValue(iObjectOpcode);
             IList<UInt64> nextAddressNew = new List<UInt64>();
-            foreach (UInt64 adressNext in nextAddress)
+            foreach (UInt64 addressNext in nextAddress)
             {
-              nextAddressNew.Add(adressNext + addressOffset);
+              nextAddressNew.Add(addressNext + addressOffset);
             }
             this.OpcodeTools.iDatAddressNext.SetValue(iObjectOpcodeCopy, nextAddressNew);
             dictOpcodes.Add(iObjectOpcode, iObjectOpcodeCopy);
             addressCurrent = this.OpcodeTools.iDatAddressNext.GetValue(iObjectOpcodeCopy).Last();
           }
-          else if ((((int)flags) & (int)(DBM.Flags.ACTIVE)) != 0)
+          else if ((flags & DBM.Flags.ACTIVE) != 0)
           {
             dictOpcodes.Add(iObjectOpcode, iObjectOpcodeCopy);
             addressCurrent = this.OpcodeTools.iDatAddressEnd.GetValue(iObjectOpcodeCopy) + 1;
@@ -177,7 +177,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
         else
         {
           DeleteOpcodes(dictOpcodes.Values);
-          return this.iEnErrorReturn; ;
+          return this.iEnErrorReturn;
         }
       }
       foreach (var kvp in dictOpcodes)
@@ -201,13 +201,13 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
       foreach (var iObjectOpcode in iObjectOpcodes)
       {
         iObjectOpcodeCopy = this.OpcodeTools.iGenKernelOpcode.Generate(iObjectOpcode);
-        var relComesBefore = this.OpcodeTools.iRelKernelOpcode2OpcodeCode.Children(iObjectOpcode);
-        var iObjectOpcodeCode = this.OpcodeTools.iRelKernelOpcode2OpcodeAccess.Children(iObjectOpcode).FirstOrDefault();
+        var iEnOpcodeCode = this.OpcodeTools.iRelKernelOpcode2OpcodeCode.Children(iObjectOpcode);
+        var iObjectOpcodeAccess = this.OpcodeTools.iRelKernelOpcode2OpcodeAccess.Children(iObjectOpcode).FirstOrDefault();
         var iObjectOpcodeCondition = this.OpcodeTools.iRelKernelOpcode2OpcodeCondition.Children(iObjectOpcode).FirstOrDefault();
-        IObjectBase iObjectOpcodeCodeCopy = (null == iObjectOpcodeCode) ? null : this.OpcodeTools.iGenKernelOpcodeAccess.Generate(iObjectOpcodeCode);
+        IObjectBase iObjectOpcodeAccessCopy = (null == iObjectOpcodeAccess) ? null : this.OpcodeTools.iGenKernelOpcodeAccess.Generate(iObjectOpcodeAccess);
         IObjectBase iObjectOpcodeConditionCopy = (null == iObjectOpcodeCondition) ? null : this.OpcodeTools.iGenKernelOpcodeCondition.Generate(iObjectOpcodeCondition);
-        this.OpcodeTools.iRelKernelOpcode2OpcodeCode.Add(relComesBefore, iObjectOpcodeCopy);
-        this.OpcodeTools.iRelKernelOpcode2OpcodeAccess.Add(iObjectOpcodeCodeCopy, iObjectOpcodeCopy);
+        this.OpcodeTools.iRelKernelOpcode2OpcodeCode.Add(iEnOpcodeCode, iObjectOpcodeCopy);
+        this.OpcodeTools.iRelKernelOpcode2OpcodeAccess.Add(iObjectOpcodeAccessCopy, iObjectOpcodeCopy);
         this.OpcodeTools.iRelKernelOpcode2OpcodeCondition.Add(iObjectOpcodeConditionCopy, iObjectOpcodeCopy);
         dictOpcodes.Add(iObjectOpcode, iObjectOpcodeCopy);
 
@@ -251,8 +251,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
 
     public IEnumerable<IObjectBase> Generate(int count, IObjectBase iObjectOpcode, IList<string> Arguments)
     {
-      var iEnOpcode = this.Generate(iObjectOpcode, Arguments, false);
-      return iEnOpcode;
+      return this.Generate(iObjectOpcode, Arguments, false);
     }
 
     private IObjectBase Generate(UInt64 address, IList<byte> code, int offset)
@@ -272,11 +271,11 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
         if (null == OpcodeInfoCache)
         {
           OpcodeInfoCache = new OpcodeInfo.OpcodeInfoCache();
-          IObjectBase iObjectMask = null;
-          foreach (var iObjectInfoProvider in OpcodeInfoDB)
+          IObjectBase iObjectFormat = null;
+          foreach (var iObjectInfo in OpcodeInfoDB)
           {
-            iObjectMask = this.OpcodeTools.iRelKernelOpcodeFormat.Children(iObjectInfoProvider).First();
-            OpcodeInfoCache.StoreOpcodeInfo(this.OpcodeTools.iDatKernelCode.GetValue(iObjectInfoProvider), this.OpcodeTools.iDatKernelMask.GetValue(iObjectMask), iObjectInfoProvider);
+            iObjectFormat = this.OpcodeTools.iRelKernelOpcodeFormat.Children(iObjectInfo).First();
+            OpcodeInfoCache.StoreOpcodeInfo(this.OpcodeTools.iDatKernelCode.GetValue(iObjectInfo), this.OpcodeTools.iDatKernelMask.GetValue(iObjectFormat), iObjectInfo);
           }
         }
         IList<byte> CodeCompare;
@@ -320,8 +319,6 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
 
       IFunctionProcessor iFunctionProcessor = null;
 
-      Container HandleAction = new Container("torneTec.EIF.Opcode", "Handle for accessing opcode information");
-      
       iFunctionProcessor = new FunctionProcessorConcatenate(new FunctionProcessorOpcode<ValueTypeUInt64>(this.OpcodeTools.Handle, () => iObjectOpcode, this.OpcodeTools.Flags),
                                                                new FunctionProcessorStandard(),
                                                                iFunctionProcessorValueContainer);
@@ -338,8 +335,8 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
 
       IObjectBase iObjectOpcodeCode = this.OpcodeTools.iRelKernelOpcode2OpcodeCode.Children(iObjectOpcode).FirstOrDefault();
       var iObjectOpcodeInfo = this.OpcodeTools.iRelKernelOpcodeCode2OpcodeInfo.Children(iObjectOpcodeCode).FirstOrDefault();
-      var OpcodeCodeValue = this.OpcodeTools.iRelKernelOpcode2OpcodeCode.InverseRelation.Children(iObjectOpcodeCode);
-      if (OpcodeCodeValue.Count() > 1)
+      var iEnOpcodeSharingCode = this.OpcodeTools.iRelKernelOpcode2OpcodeCode.InverseRelation.Children(iObjectOpcodeCode);
+      if (iEnOpcodeSharingCode.Count() > 1)
       {
         var iObjectOpcodeCodeCopy = this.OpcodeTools.iGenKernelOpcodeCode.GenerateMultiple(1, iObjectOpcodeCode);
         this.OpcodeTools.iRelKernelOpcode2OpcodeCode.Set(iObjectOpcode, iObjectOpcodeCodeCopy);
@@ -401,8 +398,6 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
       List<IObjectBase> result = new List<IObjectBase>();
       IObjectBase iObjectOpcodeCurrent = null;
       IFunctionProcessor iFunctionProcessor = null;
-
-      Container HandleAction = new Container("torneTec.EIF.Opcode", "Handle for accessing opcode information");
 
       iFunctionProcessor = new FunctionProcessorConcatenate(new FunctionProcessorOpcode<ValueTypeUInt64>(this.OpcodeTools.Handle, () => iObjectOpcodeCurrent, this.OpcodeTools.Flags),
                                                                new FunctionProcessorStandard(),
@@ -471,16 +466,16 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
       DBM.Flags Flags = (DBM.Flags)this.OpcodeTools.iDatFlags.GetValue(iObjectOpcode);
       List<IObjectBase> outputOpcodes = new List<IObjectBase>(1);
 
-      if ((Flags & (DBM.Flags.REPEAT_UNTIL)) != 0)
+      if ((Flags & DBM.Flags.REPEAT_UNTIL) != 0)
       {
         UInt64 addressOffset = address - this.OpcodeTools.iDatAddress.GetValue(iObjectOpcode);
         IObjectBase iObjectOpcodeCopy = this.OpcodeTools.iGenKernelOpcode.Generate(iObjectOpcode);
         this.OpcodeTools.iDatKernelAddress.SetValue(iObjectOpcodeCopy, address);
         IEnumerable<UInt64> nextAddress = this.OpcodeTools.iDatAddressNext.GetValue(iObjectOpcode);
         List<UInt64> nextAddressNew = new List<UInt64>();
-        foreach (UInt64 adressNext in nextAddress)
+        foreach (UInt64 addressNext in nextAddress)
         {
-          nextAddressNew.Add(adressNext + addressOffset);
+          nextAddressNew.Add(addressNext + addressOffset);
         }
         this.OpcodeTools.iDatAddressNext.SetValue(iObjectOpcodeCopy, nextAddressNew);
         outputOpcodes.Add(iObjectOpcodeCopy);

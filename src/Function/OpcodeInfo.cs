@@ -25,18 +25,18 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
       {
       IObjectBase ObjBaseOpcodeFormat = null;
       Opcode = null;
-      foreach (IObjectBase ObjBaseOpcodeCode in iObjOpcodeInfoList)
+      foreach (IObjectBase ObjBaseOpcodeInfo in iObjOpcodeInfoList)
 
         {
-        ObjBaseOpcodeFormat = iRelOpcodeFormat.Children(ObjBaseOpcodeCode).First();
+        ObjBaseOpcodeFormat = iRelOpcodeFormat.Children(ObjBaseOpcodeInfo).First();
         byte Size = iDatSize.GetValue(ObjBaseOpcodeFormat);
         if (  BitHandler.CompareResult.Equal 
-            == BitHandler.CompareBitsBeU(Content, iDatCode.GetValue(ObjBaseOpcodeCode), iDatMask.GetValue(ObjBaseOpcodeFormat), Size, (uint)Offset, 0)
+            == BitHandler.CompareBitsBeU(Content, iDatCode.GetValue(ObjBaseOpcodeInfo), iDatMask.GetValue(ObjBaseOpcodeFormat), Size, (uint)Offset, 0)
            )
 
           {
           Opcode = BitHandler.GetBits(Content, (uint)Offset, 0, Size).ToList();
-          return ObjBaseOpcodeCode;
+          return ObjBaseOpcodeInfo;
           }
         }
       return null;
@@ -104,11 +104,11 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
       /// </summary>
       /// <param name="Code">Gesamtcode</param>
       /// <param name="offset">Position im Gesamtcode, wo der Opcode beginnt</param>
-      /// <param name="legnth">sizeof(Opcode)</param>
+      /// <param name="length">sizeof(Opcode)</param>
       /// <param name="iObjectBaseOpcodeCode">Opcode-Information, die gespeichert werden soll</param>
-      public void StoreOpcode(IList<byte> Code, int offset, int legnth, IObjectBase iObjectBaseOpcodeCode)
+      public void StoreOpcode(IList<byte> Code, int offset, int length, IObjectBase iObjectBaseOpcodeCode)
         {
-        StoreOpcode(Code, offset, legnth, iObjectBaseOpcodeCode, OpcodeCacheDB);
+        StoreOpcode(Code, offset, length, iObjectBaseOpcodeCode, OpcodeCacheDB);
         }
 
 

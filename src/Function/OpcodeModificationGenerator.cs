@@ -16,9 +16,9 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
     private IRelationAccessor iRelKernelOpcodeSequenceExecute;
     private IRelationAccessor iRelKernelOpcodeSequenceHookPre;
 
-    public OpcodeModificationGenerator(Container src, Container target)
+    public OpcodeModificationGenerator(Container Handle, Container Flags)
     {
-      this.OpcodeSequenceGenerator = new OpcodeSequenceGenerator(src, target);
+      this.OpcodeSequenceGenerator = new OpcodeSequenceGenerator(Handle, Flags);
       this.OpcodeTools = this.OpcodeSequenceGenerator.OpcodeTools;
       this.iGenKernelOpcodeModification = this.OpcodeTools.dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode_Modification");
       this.iDatKernelLength = this.OpcodeTools.dataKernel.DataAspect.GetDataAccessor<UInt64>("Length");

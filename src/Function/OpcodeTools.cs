@@ -87,78 +87,66 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
             this.Flags = Flags.Clone();
             this.access = Handle.Get<TorneTec.Hbc.Data.Access>(null);
             this.dataKernel = Handle.Get<TorneTec.Hbc.Data.Access>("DataKernel");
-            this.iRelKernelOpcodePrepare = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Prepare", new object[0]);
-            this.iRelKernelOpcodeExecute = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Execute", new object[0]);
-            this.iRelKernelOpcodePost = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Post", new object[0]);
-            this.iRelKernelOpcodeSequenceInfo = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Info", new object[0]);
+            this.iRelKernelOpcodePrepare = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Prepare");
+            this.iRelKernelOpcodeExecute = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Execute");
+            this.iRelKernelOpcodePost = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Post");
+            this.iRelKernelOpcodeSequenceInfo = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Info");
             this.iRelOpcodeSequenceInfo = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_Sequence_Info");
-            this.iRelOpcodeSubSequenceInfo = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_SubSequence_Info") ?? this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_SubSequence_Info", new object[0]);
-            this.iRelOpcodeSubSequenceElementInfoPrepare = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_SubSequence_Element_Info_Prepare") ?? this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_SubSequence_Element_Info_Prepare", new object[0]);
-            this.iRelOpcodeSubSequenceElementInfoExecute = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_SubSequence_Element_Info_Execute") ?? this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_SubSequence_Element_Info_Execute", new object[0]);
-            this.iRelOpcodeSubSequenceElementInfoPost = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_SubSequence_Element_Info_Post") ?? this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_SubSequence_Element_Info_Post", new object[0]);
-            this.iRelOpcode = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode") ?? this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode", new object[]
-            {
-                Handle
-            });
+            this.iRelOpcodeSubSequenceInfo = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_SubSequence_Info") ?? this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_SubSequence_Info");
+            this.iRelOpcodeSubSequenceElementInfoPrepare = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_SubSequence_Element_Info_Prepare") ?? this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_SubSequence_Element_Info_Prepare");
+            this.iRelOpcodeSubSequenceElementInfoExecute = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_SubSequence_Element_Info_Execute") ?? this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_SubSequence_Element_Info_Execute");
+            this.iRelOpcodeSubSequenceElementInfoPost = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_SubSequence_Element_Info_Post") ?? this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_SubSequence_Element_Info_Post");
+            this.iRelOpcode = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode") ?? this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode", Handle);
             this.iRelOpcodePrepare = null;
             this.iRelOpcodeExecute = null;
             this.iRelOpcodePost = null;
-            this.iRelOpcodeLast = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_Last") ?? this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Last", new object[]
-            {
-                Handle
-            });
+            this.iRelOpcodeLast = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_Last") ?? this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Last", Handle);
             this.iRelOpcodeInfoProvider = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_Info");
             this.iRelOpcodeSequenceProvider = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_Sequence");
-            this.iRelOpcodeSequence = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_Sequence") ?? this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence", new object[]
-            {
-                Handle
-            });
-            this.iRelOpcodeSequenceExecute = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_Sequence_Execute") ?? this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Execute", new object[]
-            {
-                Handle
-            });
-            this.iDatEntityType = this.access.DataAspect.GetDataAccessor<string>("EntityTypeName", new object[0]);
-            this.iDatName = this.access.DataAspect.GetDataAccessor<string>("Name", new object[0]);
-            this.iDatSequenceName = this.access.DataAspect.GetDataAccessor<string>("SequenceName", new object[0]);
-            this.iDatSequenceArguments = this.access.DataAspect.GetDataAccessor<IList<string>>("SequenceArguments", new object[0]);
-            this.iDatGenerator = this.access.DataAspect.GetDataAccessor<string>("Generator", new object[0]);
-            this.iDatActionGenerate = this.access.DataAspect.GetDataAccessor<string>("ActionGenerate", new object[0]);
-            this.iDatActionValidate = this.access.DataAspect.GetDataAccessor<string>("ActionValidate", new object[0]);
-            this.iDatParameter = this.access.DataAspect.GetDataAccessor<IList<string>>("Parameter", new object[0]);
-            this.iDatParameterType = this.access.DataAspect.GetDataAccessor<IList<Type>>("ParameterType", new object[0]);
-            this.iDatArguments = this.access.DataAspect.GetDataAccessor<IList<string>>("Arguments", new object[0]);
-            this.iDatAddress = this.access.DataAspect.GetDataAccessor<ulong>("Address", new object[0]);
-            this.iDatAddressEnd = this.access.DataAspect.GetDataAccessor<ulong>("AddressEnd", new object[0]);
-            this.iDatAddressNext = this.access.DataAspect.GetDataAccessor<IList<ulong>>("AddressNext", new object[0]);
-            this.iDatFlags = this.access.DataAspect.GetDataAccessor<uint>("Flags", new object[0]);
-            this.iDatIsCustom = this.access.DataAspect.GetDataAccessor<bool>("IsCustom", new object[0]);
-            this.iDatOpcodeNext = Handle.Get<IDataAccessor<IObjectBase>>("OpcodeNext") ?? this.access.DataAspect.GetDataAccessor<IObjectBase>("OpcodeNext", new object[0]);
-            this.iDatOpcodeNextExecution = Handle.Get<IDataAccessor<IObjectBase>>("OpcodeNextExecution") ?? this.access.DataAspect.GetDataAccessor<IObjectBase>("OpcodeNextExecution", new object[0]);
-            this.iDatOpcodeNextPositive = Handle.Get<IDataAccessor<IObjectBase>>("OpcodeNextPositive") ?? this.access.DataAspect.GetDataAccessor<IObjectBase>("OpcodeNextPositive", new object[0]);
-            this.iDatOpcodeNextNegative = Handle.Get<IDataAccessor<IObjectBase>>("OpcodeNextNegative") ?? this.access.DataAspect.GetDataAccessor<IObjectBase>("OpcodeNextNegative", new object[0]);
-            this.iDatOpcodeNextCall = Handle.Get<IDataAccessor<IObjectBase>>("OpcodeNextCall") ?? this.access.DataAspect.GetDataAccessor<IObjectBase>("OpcodeNextCall", new object[0]);
-            this.iDatOpcodeNextContinuous = Handle.Get<IDataAccessor<IObjectBase>>("OpcodeNextContinuous") ?? this.access.DataAspect.GetDataAccessor<IObjectBase>("OpcodeNextContinuous", new object[0]);
-            this.iDatKernelName = this.dataKernel.DataAspect.GetDataAccessor<string>("Name", new object[0]);
-            this.iDatKernelAddress = this.dataKernel.DataAspect.GetDataAccessor<ulong>("Address", new object[0]);
-            this.iDatKernelArguments = this.dataKernel.DataAspect.GetDataAccessor<IList<string>>("Arguments", new object[0]);
-            this.iDatKernelCode = this.dataKernel.DataAspect.GetDataAccessor<IList<byte>>("Code", new object[0]);
-            this.iDatKernelSize = this.dataKernel.DataAspect.GetDataAccessor<byte>("Size", new object[0]);
-            this.iDatKernelMask = this.dataKernel.DataAspect.GetDataAccessor<IList<byte>>("Mask", new object[0]);
-            this.iDatKernelFlags = this.dataKernel.DataAspect.GetDataAccessor<uint>("Flags", new object[0]);
+            this.iRelOpcodeSequence = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_Sequence") ?? this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence", Handle);
+            this.iRelOpcodeSequenceExecute = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_Sequence_Execute") ?? this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Execute", Handle);
+            this.iDatEntityType = this.access.DataAspect.GetDataAccessor<string>("EntityTypeName");
+            this.iDatName = this.access.DataAspect.GetDataAccessor<string>("Name");
+            this.iDatSequenceName = this.access.DataAspect.GetDataAccessor<string>("SequenceName");
+            this.iDatSequenceArguments = this.access.DataAspect.GetDataAccessor<IList<string>>("SequenceArguments");
+            this.iDatGenerator = this.access.DataAspect.GetDataAccessor<string>("Generator");
+            this.iDatActionGenerate = this.access.DataAspect.GetDataAccessor<string>("ActionGenerate");
+            this.iDatActionValidate = this.access.DataAspect.GetDataAccessor<string>("ActionValidate");
+            this.iDatParameter = this.access.DataAspect.GetDataAccessor<IList<string>>("Parameter");
+            this.iDatParameterType = this.access.DataAspect.GetDataAccessor<IList<Type>>("ParameterType");
+            this.iDatArguments = this.access.DataAspect.GetDataAccessor<IList<string>>("Arguments");
+            this.iDatAddress = this.access.DataAspect.GetDataAccessor<ulong>("Address");
+            this.iDatAddressEnd = this.access.DataAspect.GetDataAccessor<ulong>("AddressEnd");
+            this.iDatAddressNext = this.access.DataAspect.GetDataAccessor<IList<ulong>>("AddressNext");
+            this.iDatFlags = this.access.DataAspect.GetDataAccessor<uint>("Flags");
+            this.iDatIsCustom = this.access.DataAspect.GetDataAccessor<bool>("IsCustom");
+            this.iDatOpcodeNext = Handle.Get<IDataAccessor<IObjectBase>>("OpcodeNext") ?? this.access.DataAspect.GetDataAccessor<IObjectBase>("OpcodeNext");
+            this.iDatOpcodeNextExecution = Handle.Get<IDataAccessor<IObjectBase>>("OpcodeNextExecution") ?? this.access.DataAspect.GetDataAccessor<IObjectBase>("OpcodeNextExecution");
+            this.iDatOpcodeNextPositive = Handle.Get<IDataAccessor<IObjectBase>>("OpcodeNextPositive") ?? this.access.DataAspect.GetDataAccessor<IObjectBase>("OpcodeNextPositive");
+            this.iDatOpcodeNextNegative = Handle.Get<IDataAccessor<IObjectBase>>("OpcodeNextNegative") ?? this.access.DataAspect.GetDataAccessor<IObjectBase>("OpcodeNextNegative");
+            this.iDatOpcodeNextCall = Handle.Get<IDataAccessor<IObjectBase>>("OpcodeNextCall") ?? this.access.DataAspect.GetDataAccessor<IObjectBase>("OpcodeNextCall");
+            this.iDatOpcodeNextContinuous = Handle.Get<IDataAccessor<IObjectBase>>("OpcodeNextContinuous") ?? this.access.DataAspect.GetDataAccessor<IObjectBase>("OpcodeNextContinuous");
+            this.iDatKernelName = this.dataKernel.DataAspect.GetDataAccessor<string>("Name");
+            this.iDatKernelAddress = this.dataKernel.DataAspect.GetDataAccessor<ulong>("Address");
+            this.iDatKernelArguments = this.dataKernel.DataAspect.GetDataAccessor<IList<string>>("Arguments");
+            this.iDatKernelCode = this.dataKernel.DataAspect.GetDataAccessor<IList<byte>>("Code");
+            this.iDatKernelSize = this.dataKernel.DataAspect.GetDataAccessor<byte>("Size");
+            this.iDatKernelMask = this.dataKernel.DataAspect.GetDataAccessor<IList<byte>>("Mask");
+            this.iDatKernelFlags = this.dataKernel.DataAspect.GetDataAccessor<uint>("Flags");
             this.iFunctionProcessor = Handle.Get<IFunctionProcessor>("IFunctionProcessor");
-            this.iRelKernelOpcode2OpcodeCode = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode2Opcode_Code", new object[0]);
-            this.iRelKernelOpcode2OpcodeAccess = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Access", new object[0]);
-            this.iRelKernelOpcode2OpcodeCondition = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Condition", new object[0]);
-            this.iRelKernelOpcodeCode2OpcodeInfo = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Code2Opcode_Info", new object[0]);
-            this.iRelKernelOpcodeFormat = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Format", new object[0]);
-            this.iRelKernelOpcodeModificationPre = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Pre", new object[0]);
-            this.iRelKernelOpcodeModificationPost = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Post", new object[0]);
-            this.iGenKernelOpcode = this.dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode", new object[0]);
-            this.iGenKernelOpcodeCode = this.dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode_Code", new object[0]);
-            this.iGenKernelOpcodeAccess = this.dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode_Access", new object[0]);
-            this.iGenKernelOpcodeCondition = this.dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode_Condition", new object[0]);
-            this.iGenKernelOpcodeSequence = this.dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode_Sequence", new object[0]);
-            this.iGenKernelOpcodeSequenceInfo = this.dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode_Sequence_Info", new object[0]);
+            this.iRelKernelOpcode2OpcodeCode = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode2Opcode_Code");
+            this.iRelKernelOpcode2OpcodeAccess = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Access");
+            this.iRelKernelOpcode2OpcodeCondition = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Condition");
+            this.iRelKernelOpcodeCode2OpcodeInfo = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Code2Opcode_Info");
+            this.iRelKernelOpcodeFormat = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Format");
+            this.iRelKernelOpcodeModificationPre = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Pre");
+            this.iRelKernelOpcodeModificationPost = this.dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Post");
+            this.iGenKernelOpcode = this.dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode");
+            this.iGenKernelOpcodeCode = this.dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode_Code");
+            this.iGenKernelOpcodeAccess = this.dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode_Access");
+            this.iGenKernelOpcodeCondition = this.dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode_Condition");
+            this.iGenKernelOpcodeSequence = this.dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode_Sequence");
+            this.iGenKernelOpcodeSequenceInfo = this.dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode_Sequence_Info");
         }
 
         internal IEnumerable<IObjectBase> GetOpcodeSequenceInfo(string name, ulong Address, List<object> Arguments)
@@ -166,35 +154,35 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
             Container container = this.Handle.Clone();
             Container Flags = this.Flags.Clone();
             container.Add("torneTec_EIF_Nameable", typeof(IRelationAccessor), this.Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_Sequence_Info"));
-            IRelationAccessor iGen = this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Nameable", new object[]
+            IRelationAccessor iRelByName = this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Nameable", new object[]
             {
                 container,
                 name,
                 Flags
             });
-            IRelationAccessor iGenA = this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Filtered", new object[]
+            IRelationAccessor iRelByArguments = this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Filtered", new object[]
             {
                 container,
-                iGen,
-                (Func<IObjectBase, bool>) (iObj => torneTec.EIF.Tools.ArgumentParser.CheckArgumentSchema((System.Collections.IList) Arguments,
-                    ((IDataMapper<IObjectBase, IList<Type>>) this.iDatParameterType).GetValue(iObj)))
+                iRelByName,
+                (Func<IObjectBase, bool>) (iObj => torneTec.EIF.Tools.ArgumentParser.CheckArgumentSchema(Arguments,
+                    this.iDatParameterType.GetValue(iObj)))
             });
-            IRelationAccessor iGenB = this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Filtered", new object[]
+            IRelationAccessor iRelByAddress = this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Filtered", new object[]
             {
                 container,
-                iGenA,
+                iRelByArguments,
                 (Func<IObjectBase, bool>) (iObj =>
                 {
                     IFunctionProcessor iFunctionprocessor = new FunctionProcessorConcatenate(new IFunctionProcessor[] { new FunctionProcessorStandard(), new FunctionProcessorValueContainer<ValueTypeUInt64>() });
                     ActionBase<ValueTypeUInt64> iActionOpcodeAddress = ActionExpression<ValueTypeUInt64>.GetAction("opc.address =" + Address.ToString());
-                    ActionBase<ValueTypeUInt64> iActionOpcodeActionGenerate = ActionExpression<ValueTypeUInt64>.GetAction(((IDataMapper<IObjectBase, string>) this.iDatActionGenerate).GetValue(iObj));
+                    ActionBase<ValueTypeUInt64> iActionOpcodeActionGenerate = ActionExpression<ValueTypeUInt64>.GetAction(this.iDatActionGenerate.GetValue(iObj));
                     ActionBase<ValueTypeUInt64> iActionOpcodeGeneratorValid = ActionExpression<ValueTypeUInt64>.GetAction("generator.valid");
                     iActionOpcodeAddress.Process(iFunctionprocessor, Flags);
                     iActionOpcodeActionGenerate.Process(iFunctionprocessor, Flags);
                     return (int)iActionOpcodeGeneratorValid.GetValue(iFunctionprocessor, Flags) != 0;
                 })
             });
-            return iGenB.TopNodes;
+            return iRelByAddress.TopNodes;
         }
 
         internal IEnumerable<IObjectBase> GetOpcodeSequenceInfo(string name, List<object> Arguments)
@@ -202,21 +190,21 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
             Container container = this.Handle.Clone();
             Container Flags = this.Flags.Clone();
             container.Add("torneTec_EIF_Nameable", typeof(IRelationAccessor), this.Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode_Sequence_Info"));
-            IRelationAccessor iGen = this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Nameable", new object[]
+            IRelationAccessor iRelByName = this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Nameable", new object[]
             {
                 container,
                 name,
                 Flags
             });
-            IRelationAccessor iGenA = this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Filtered", new object[]
+            IRelationAccessor iRelByArguments = this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Filtered", new object[]
             {
                 container,
-                iGen,
+                iRelByName,
                 (Func<IObjectBase, bool>) (iObj =>
-                    torneTec.EIF.Tools.ArgumentParser.CheckArgumentSchema((System.Collections.IList) Arguments,
-                        ((IDataMapper<IObjectBase, IList<Type>>) this.iDatParameterType).GetValue(iObj)))
+                    torneTec.EIF.Tools.ArgumentParser.CheckArgumentSchema(Arguments,
+                        this.iDatParameterType.GetValue(iObj)))
             });
-            return iGenA.TopNodes;
+            return iRelByArguments.TopNodes;
         }
 
         internal IEnumerable<IObjectBase> GetOpcodeSequenceInfo(string name)
@@ -224,13 +212,13 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
             Container container = new Container("Dummy", "Dummy for opcode sequence genration preparation");
             Container Flags = new Container("Dummy", "Dummy for opcode sequence genration preparation");
             container.Add("torneTec_EIF_Nameable", typeof(IRelationAccessor), this.iRelOpcodeSequenceInfo);
-            IRelationAccessor iGenA = this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Nameable", new object[]
+            IRelationAccessor iRelByName = this.access.DataAspect.GetRelationAccessor("torneTec_EIF_Nameable", new object[]
             {
                 container,
                 name,
                 Flags
             });
-            return iGenA.TopNodes;
+            return iRelByName.TopNodes;
         }
 
         internal IEnumerable<IObjectBase> GetOpcodeInfo(string name)
@@ -311,7 +299,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Function
 
         internal List<string> GetArguments(IFunctionProcessor iFunctionprocessorArgumentContext, IEnumerable<object> Arguments)
         {
-            return this.GetArguments(iFunctionprocessorArgumentContext, (IEnumerable<string>)this.GetArguments(Arguments));
+            return this.GetArguments(iFunctionprocessorArgumentContext, this.GetArguments(Arguments));
         }
 
         internal List<string> GetArguments(IFunctionProcessor iFunctionprocessorArgumentContext, IEnumerable<string> Arguments)
