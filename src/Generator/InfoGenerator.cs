@@ -101,7 +101,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Generator
       string actionSkip = null;
       string actionGenerate = null;
       string actionValidate = null;
-      IObjectBase sequence = null;
+      IObjectBase format = null;
       string sequenceName = null;
       IList<string> sequenceArguments = null;
       IList<IObjectBase> parameters = null;
@@ -121,7 +121,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Generator
           actionSkip = (string)args[9];
           actionGenerate = (string)args[10];
           actionValidate = (string)args[11];
-          sequence = (IObjectBase)args[12];
+          format = (IObjectBase)args[12];
           sequenceName = (string)args[13];
           sequenceArguments = (IList<string>)args[14];
           parameters = (IList<IObjectBase>)args[15];
@@ -155,19 +155,19 @@ namespace torneTec.EIF.Datamanager.Opcode.Generator
 
       iRelKernelParameter.Add(parameters, objectBase);
 
-      iRelKernelFormat.Add(sequence, objectBase);
+      iRelKernelFormat.Add(format, objectBase);
 
       return objectBase;
     }
 
     public override IEnumerable<IObjectBase> GenerateMultiple1(int nCount, IList args)
     {
-      List<IObjectBase> listNewObjecs = new List<IObjectBase>();
+      List<IObjectBase> listNewObjects = new List<IObjectBase>();
       for (int iCurrentObject = 0; iCurrentObject < nCount; iCurrentObject++)
       {
-        listNewObjecs.Add(Generate1(args));
+        listNewObjects.Add(Generate1(args));
       }
-      return listNewObjecs;
+      return listNewObjects;
     }
 
     public override string ToString()

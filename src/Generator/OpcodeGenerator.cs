@@ -24,10 +24,10 @@ namespace torneTec.EIF.Datamanager.Opcode.Generator
 
     public OpcodeGenerator(IList args)
     {
-      Container ActionPro = (Container)args[0];
-      Container Type = (Container)args[1];
+      Container Handle = (Container)args[0];
+      Container Flags = (Container)args[1];
 
-      Generator = new Function.OpcodeGenerator(ActionPro, Type);
+      Generator = new Function.OpcodeGenerator(Handle, Flags);
     }
 
     public override IEnumerable<IObjectBase> GenerateMultiple1(int nCount, IList args)
@@ -49,10 +49,10 @@ namespace torneTec.EIF.Datamanager.Opcode.Generator
           return Generator.Generate(nCount, (IObjectBase)args[0], (IList<string>)args[1]);
 
         case 4:
-          return Generator.Generate((IEnumerable<IObjectBase>)(args[1]), (ulong)(args[0]));
+          return Generator.Generate((IEnumerable<IObjectBase>)args[1], (ulong)args[0]);
 
         case 5:
-          return Generator.Generate((IEnumerable<IObjectBase>)(args[0]));
+          return Generator.Generate((IEnumerable<IObjectBase>)args[0]);
           
         default:
           Console.WriteLine("{0}: Detected generator call with invalid parameter set", ToString());

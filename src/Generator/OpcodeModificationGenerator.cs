@@ -18,11 +18,11 @@ namespace torneTec.EIF.Datamanager.Opcode.Generator
                 new Type[] { typeof(IObjectBase), typeof(IObjectBase), typeof(ulong)}
         };
 
-        public OpcodeModificationGenerator( IList args ) //Container src, Container target 
+        public OpcodeModificationGenerator( IList args ) //Container Handle, Container Flags
         {
-            Container src = (Container)args[0];
-            Container target = (Container)args[1];
-            this.Generator = new torneTec.EIF.Datamanager.Opcode.Function.OpcodeModificationGenerator(src, target);
+            Container Handle = (Container)args[0];
+            Container Flags = (Container)args[1];
+            this.Generator = new torneTec.EIF.Datamanager.Opcode.Function.OpcodeModificationGenerator(Handle, Flags);
         }
 
         public override IEnumerable<IObjectBase> GenerateMultiple1( int n, IList args )

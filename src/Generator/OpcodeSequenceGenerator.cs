@@ -31,7 +31,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Generator
             }
             switch (ParameterSet)
             {
-                case 0 : return Generator.Generate(n,(ulong)args[0], (string)args[1] , (IEnumerable<object>)new List<object>());
+                case 0 : return Generator.Generate(n,(ulong)args[0], (string)args[1] , new List<object>());
                 case 1 : return Generator.Generate(n,(ulong)args[0], (string)args[1] , (IEnumerable<IObjectBase>)args[2]); 
                 case 2 : return Generator.Generate(n,(ulong)args[0], (string)args[1] , (IEnumerable<object>)args[2]);
                 case 3 : return Generator.Generate(n , (string)args[0], (IEnumerable<IObjectBase>)args[1]);

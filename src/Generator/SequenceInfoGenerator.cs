@@ -17,7 +17,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Generator
 
         private IRelationAccessor iRelKernelOpcodeParameter;
 
-        private IGenerator<IObjectBase> iGenKernelSequence;
+        private IGenerator<IObjectBase> iGenKernelSequenceInfo;
 
         private Access dataKernel;
         private Access dataManagement;
@@ -38,12 +38,12 @@ namespace torneTec.EIF.Datamanager.Opcode.Generator
 
             iRelKernelOpcodeParameter = dataKernel.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Parameter");
 
-            iGenKernelSequence = dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode_Sequence_Info");
+            iGenKernelSequenceInfo = dataKernel.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Opcode_Sequence_Info");
         }
 
         public IObjectBase Generate1(IList args)
         {
-            IObjectBase Sequence = null;
+            IObjectBase SequenceInfo = null;
             var ParameterSet = ArgumentParser.CheckArgumentSchema(args, ParameterSets);
             if (0 > ParameterSet)
             {
@@ -59,23 +59,23 @@ namespace torneTec.EIF.Datamanager.Opcode.Generator
                         var ActionGenerate = (string)args[2];
                         var ActionValidate = (string)args[3];
 
-                        Sequence = iGenKernelSequence.Generate();
-                        if (Sequence == null)
+                        SequenceInfo = iGenKernelSequenceInfo.Generate();
+                        if (SequenceInfo == null)
                         {
                             Console.WriteLine("{0}: Error in generating new object", "torneTec_EIF_Opcode_Sequence");
                             return null;
                         }
 
-                        iDatKernelName.SetValue(Sequence, Name);
-                        iDatKernelActionGenerate.SetValue(Sequence, ActionGenerate);
-                        iDatKernelActionValidate.SetValue(Sequence, ActionValidate);
-                        iRelKernelOpcodeParameter.Add( Parameters,Sequence);
+                        iDatKernelName.SetValue(SequenceInfo, Name);
+                        iDatKernelActionGenerate.SetValue(SequenceInfo, ActionGenerate);
+                        iDatKernelActionValidate.SetValue(SequenceInfo, ActionValidate);
+                        iRelKernelOpcodeParameter.Add( Parameters,SequenceInfo);
                         break;
                     }
                 default:
                     return null;
             }
-            return Sequence;
+            return SequenceInfo;
         }
 
         public override IEnumerable<IObjectBase> GenerateMultiple1(int n, IList args)
