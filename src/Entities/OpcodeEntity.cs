@@ -88,7 +88,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             /// </summary>
             public UInt64 Count;
             /// <summary>
-            /// The infomration objct of an oopcode
+            /// The information object of an opcode
             /// </summary>
             public readonly IObjectBase iObjectOpcodeInfo;
             public readonly Action ActionPrepare;
@@ -490,14 +490,14 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             SimpleDataAccessor<uint> Flags = new SimpleDataAccessor<uint>();
             Flags.SetSetterFunction(delegate(Pair<IObjectBase, uint> param)
             {
-                IObjectBase Opcode = iRelOpcodeCode.Children(param.First).First();
-                IObjectBase Info = iRelOpcodeInfo.Children(Opcode).First();
+                IObjectBase OpcodeCode = iRelOpcodeCode.Children(param.First).First();
+                IObjectBase Info = iRelOpcodeInfo.Children(OpcodeCode).First();
                 return iDatFlags.SetValue(param.First, param.Second & ~iDatFlags.GetValue(Info));
             });
             Flags.SetGetterFunction(delegate(IObjectBase iObject)
             {
-                IObjectBase Opcode = iRelOpcodeCode.Children(iObject).First();
-                IObjectBase Info = iRelOpcodeInfo.Children(Opcode).First();
+                IObjectBase OpcodeCode = iRelOpcodeCode.Children(iObject).First();
+                IObjectBase Info = iRelOpcodeInfo.Children(OpcodeCode).First();
                 return iDatFlags.GetValue(iObject) | iDatFlags.GetValue(Info);
             });
             return Flags;
@@ -508,11 +508,11 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             SimpleDataAccessor<UInt64> AddressMemRead = new SimpleDataAccessor<UInt64>();
             AddressMemRead.SetSetterFunction(delegate(Pair<IObjectBase, UInt64> Par)
             {
-                IObjectBase x = GetOpcodeMemReadAccess(Par.First);
-                OpcodeTools.OpcodeAccessFlags flags = (OpcodeTools.OpcodeAccessFlags)iDatFlags.GetValue(x);
+                IObjectBase Access = GetOpcodeMemReadAccess(Par.First);
+                OpcodeTools.OpcodeAccessFlags flags = (OpcodeTools.OpcodeAccessFlags)iDatFlags.GetValue(Access);
                 flags |= OpcodeTools.OpcodeAccessFlags.AddressValid;
-                iDatFlags.SetValue(x, (uint)flags);
-                return iDatAddress.SetValue(x, Par.Second);
+                iDatFlags.SetValue(Access, (uint)flags);
+                return iDatAddress.SetValue(Access, Par.Second);
             });
             AddressMemRead.SetGetterFunction(delegate(IObjectBase iObject)
             {
@@ -549,11 +549,11 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             SimpleDataAccessor<UInt64> AddressMemWrite = new SimpleDataAccessor<UInt64>();
             AddressMemWrite.SetSetterFunction(delegate(Pair<IObjectBase, UInt64> Par)
             {
-                IObjectBase x = GetOpcodeMemWriteAccess(Par.First);
-                OpcodeTools.OpcodeAccessFlags flags = (OpcodeTools.OpcodeAccessFlags)iDatFlags.GetValue(x);
+                IObjectBase Access = GetOpcodeMemWriteAccess(Par.First);
+                OpcodeTools.OpcodeAccessFlags flags = (OpcodeTools.OpcodeAccessFlags)iDatFlags.GetValue(Access);
                 flags |= OpcodeTools.OpcodeAccessFlags.AddressValid;
-                iDatFlags.SetValue(x, (uint)flags);
-                return iDatAddress.SetValue(x, Par.Second);
+                iDatFlags.SetValue(Access, (uint)flags);
+                return iDatAddress.SetValue(Access, Par.Second);
             });
             AddressMemWrite.SetGetterFunction(delegate(IObjectBase iObject)
             {
@@ -589,11 +589,11 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             SimpleDataAccessor<UInt64> SizeMemRead = new SimpleDataAccessor<UInt64>();
             SizeMemRead.SetSetterFunction(delegate(Pair<IObjectBase, UInt64> Par)
             {
-                IObjectBase x = GetOpcodeMemReadAccess(Par.First);
-                OpcodeTools.OpcodeAccessFlags flags = (OpcodeTools.OpcodeAccessFlags)iDatFlags.GetValue(x);
+                IObjectBase Access = GetOpcodeMemReadAccess(Par.First);
+                OpcodeTools.OpcodeAccessFlags flags = (OpcodeTools.OpcodeAccessFlags)iDatFlags.GetValue(Access);
                 flags |= OpcodeTools.OpcodeAccessFlags.LengthValid;
-                iDatFlags.SetValue(x, (uint)flags);
-                return iDatLength.SetValue(x, Par.Second);
+                iDatFlags.SetValue(Access, (uint)flags);
+                return iDatLength.SetValue(Access, Par.Second);
             });
             SizeMemRead.SetGetterFunction(delegate(IObjectBase iObject)
             {
@@ -630,11 +630,11 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             SimpleDataAccessor<UInt64> SizeMemWrite = new SimpleDataAccessor<UInt64>();
             SizeMemWrite.SetSetterFunction(delegate(Pair<IObjectBase, UInt64> Par)
             {
-                IObjectBase x = GetOpcodeMemWriteAccess(Par.First);
-                OpcodeTools.OpcodeAccessFlags flags = (OpcodeTools.OpcodeAccessFlags)iDatFlags.GetValue(x);
+                IObjectBase Access = GetOpcodeMemWriteAccess(Par.First);
+                OpcodeTools.OpcodeAccessFlags flags = (OpcodeTools.OpcodeAccessFlags)iDatFlags.GetValue(Access);
                 flags |= OpcodeTools.OpcodeAccessFlags.LengthValid;
-                iDatFlags.SetValue(x, (uint)flags);
-                return iDatLength.SetValue(x, Par.Second);
+                iDatFlags.SetValue(Access, (uint)flags);
+                return iDatLength.SetValue(Access, Par.Second);
             });
             SizeMemWrite.SetGetterFunction(delegate(IObjectBase iObject)
             {
@@ -765,16 +765,16 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
         [DataAccessorProvider(OpcodeDataNames.Common.ATTRIBUTE_ACTION_CONDITION_POSITIVE + OpcodeDataNames.Common.SUFFIX_ACTION)]
         public IDataAccessor<Object> ActionConditionPositive2(System.Collections.IList args)
         {
-            SimpleDataAccessor<Object> ActionPost2 = new SimpleDataAccessor<Object>();
-            ActionPost2.SetGetterFunction(delegate(IObjectBase iObject)
+            SimpleDataAccessor<Object> ActionConditionPositive2 = new SimpleDataAccessor<Object>();
+            ActionConditionPositive2.SetGetterFunction(delegate(IObjectBase iObject)
             {
                 IObjectBase iObjectOpcodeCode = iRelOpcodeCode.Children(iObject).First();
                 IObjectBase iObjectOpcodeInfo = iRelOpcodeInfo.Children(iObjectOpcodeCode).First();
                 return GetOpcodeInformation(iObjectOpcodeInfo).ActionConditionPositive;
             });
-            ActionPost2.SettableFunction = SettableFunctions.ReadOnly;
+            ActionConditionPositive2.SettableFunction = SettableFunctions.ReadOnly;
 
-            return ActionPost2;
+            return ActionConditionPositive2;
         }
         [DataAccessorProvider(OpcodeDataNames.Common.ATTRIBUTE_ACTION_CONDITION_NEGATIVE)]
         public IDataAccessor<String> ActionConditionNegative(System.Collections.IList args)
@@ -788,16 +788,16 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
         [DataAccessorProvider(OpcodeDataNames.Common.ATTRIBUTE_ACTION_CONDITION_NEGATIVE + OpcodeDataNames.Common.SUFFIX_ACTION)]
         public IDataAccessor<Object> ActionConditionNegative2(System.Collections.IList args)
         {
-            SimpleDataAccessor<Object> ActionPost2 = new SimpleDataAccessor<Object>();
-            ActionPost2.SetGetterFunction(delegate(IObjectBase iObject)
+            SimpleDataAccessor<Object> ActionConditionNegative2 = new SimpleDataAccessor<Object>();
+            ActionConditionNegative2.SetGetterFunction(delegate(IObjectBase iObject)
             {
                 IObjectBase iObjectOpcodeCode = iRelOpcodeCode.Children(iObject).First();
                 IObjectBase iObjectOpcodeInfo = iRelOpcodeInfo.Children(iObjectOpcodeCode).First();
                 return GetOpcodeInformation(iObjectOpcodeInfo).ActionConditionNegative;
             });
-            ActionPost2.SettableFunction = SettableFunctions.ReadOnly;
+            ActionConditionNegative2.SettableFunction = SettableFunctions.ReadOnly;
 
-            return ActionPost2;
+            return ActionConditionNegative2;
         }
         [DataAccessorProvider(OpcodeDataNames.Common.ATTRIBUTE_ACTION_SKIP)]
         public IDataAccessor<String> ActionSkip(System.Collections.IList args)
@@ -892,7 +892,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             return AccessorOpcodeNext;
         }
         [DataAccessorProvider(OpcodeDataNames.Relation.ATTRIBUTE_OPCODE_NEXT_EXECUTION)]
-        public IDataAccessor<IObjectBase> OpcodeNextExecutino(System.Collections.IList args)
+        public IDataAccessor<IObjectBase> OpcodeNextExecution(System.Collections.IList args)
         {
             SimpleDataAccessor<IObjectBase> AccessorOpcodeNextExecution = new SimpleDataAccessor<IObjectBase>();
             OpcodeFlags SpecialHandlingFlags = OpcodeFlags.Skip | OpcodeFlags.SkipSequence;
@@ -1028,12 +1028,12 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
             return AccessorOpcodeNextCall;
         }
         [DataAccessorProvider(OpcodeDataNames.Relation.ATTRIBUTE_OPCODE_NEXT_CONTINUOUS)]
-        public IDataAccessor<IObjectBase> OpcodeNextContinous(System.Collections.IList args)
+        public IDataAccessor<IObjectBase> OpcodeNextContinuous(System.Collections.IList args)
         {
-            SimpleDataAccessor<IObjectBase> AccessorOpcodeNextCall = new SimpleDataAccessor<IObjectBase>();
+            SimpleDataAccessor<IObjectBase> AccessorOpcodeNextContinuous = new SimpleDataAccessor<IObjectBase>();
             OpcodeFlags SpecialHandlingFlagsBranch = OpcodeFlags.BranchCall | OpcodeFlags.BranchCallLocal;
             OpcodeFlags SpecialHandlingFlagsCondition = OpcodeFlags.BranchConditional | OpcodeFlags.Skip;
-            AccessorOpcodeNextCall.SetGetterFunction(delegate(IObjectBase iObject)
+            AccessorOpcodeNextContinuous.SetGetterFunction(delegate(IObjectBase iObject)
             {
                 OpcodeFlags flgs = (OpcodeFlags)iDatFlagsClient.GetValue(iObject);
                 if (SpecialHandlingFlagsBranch == (flgs & SpecialHandlingFlagsBranch))
@@ -1042,7 +1042,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
                     return iRelOpcode.Children(iObject).ElementAtOrDefault(2);
                 return null;
             });
-            AccessorOpcodeNextCall.SetSetterFunction(delegate(Pair<IObjectBase, IObjectBase> Pair)
+            AccessorOpcodeNextContinuous.SetSetterFunction(delegate(Pair<IObjectBase, IObjectBase> Pair)
             {
                 OpcodeFlags flgs = (OpcodeFlags)iDatFlagsClient.GetValue(Pair.First);
                 List<IObjectBase> Children = new List<IObjectBase>(iRelOpcode.Children(Pair.First));
@@ -1085,7 +1085,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
 
                 return iRelOpcode.Set(Pair.First, Children);
             });
-            return AccessorOpcodeNextCall;
+            return AccessorOpcodeNextContinuous;
         }
         [DataAccessorProvider(OpcodeDataNames.Common.ATTRIBUTE_SEQUENCE_NAME)]
         public IDataAccessor<String> SequenceName(System.Collections.IList args)
@@ -1161,21 +1161,21 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
         {
             if (value)
             {
-                List<IObjectBase> Missing = new List<IObjectBase>(iRelOpcodeCode.Children(obj));
-                for (int i = 0; i < Missing.Count; i++)
+                List<IObjectBase> OpcodeCodes = new List<IObjectBase>(iRelOpcodeCode.Children(obj));
+                for (int i = 0; i < OpcodeCodes.Count; i++)
                 {
-                    IEnumerable<IObjectBase> Next = iRelOpcodeCodeInverse.Children(Missing[i]);
-                    if (2 > Next.Count())
-                        datIsDeleted.SetValue(Missing[i], Bool3.True);
+                    IEnumerable<IObjectBase> OpcodesSharingCode = iRelOpcodeCodeInverse.Children(OpcodeCodes[i]);
+                    if (2 > OpcodesSharingCode.Count())
+                        datIsDeleted.SetValue(OpcodeCodes[i], Bool3.True);
                 }
 
-                List<IObjectBase> iRelOpcodeAccessList = new List<IObjectBase>(iRelOpcodeAccess.Children(obj));
-                for (int Index = 0; iRelOpcodeAccessList.Count > Index; Index++)
-                    datIsDeleted.SetValue(iRelOpcodeAccessList[Index], Bool3.True);
+                List<IObjectBase> OpcodeAccesses = new List<IObjectBase>(iRelOpcodeAccess.Children(obj));
+                for (int Index = 0; OpcodeAccesses.Count > Index; Index++)
+                    datIsDeleted.SetValue(OpcodeAccesses[Index], Bool3.True);
 
-                List<IObjectBase> iRelOpcodeConditionList = new List<IObjectBase>(iRelOpcodeCondition.Children(obj));
-                for (int Index = 0; iRelOpcodeConditionList.Count > Index; Index++)
-                    datIsDeleted.SetValue(iRelOpcodeConditionList[Index], Bool3.True);
+                List<IObjectBase> OpcodeConditions = new List<IObjectBase>(iRelOpcodeCondition.Children(obj));
+                for (int Index = 0; OpcodeConditions.Count > Index; Index++)
+                    datIsDeleted.SetValue(OpcodeConditions[Index], Bool3.True);
 
                 return datIsDeleted.SetValue(obj, Bool3.True);
             }

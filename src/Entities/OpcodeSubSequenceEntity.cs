@@ -4,7 +4,6 @@ using TorneTec.Hbc.Data.Helpers.DataAccessor;
 using TorneTec.Hbc.Data.Helpers.Function;
 using TorneTec.Hbc.Data.Helpers.RelationAccessor;
 using TorneTec.Hbc.Data.Management;
-using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 using torneTec.Common.Foundation.FundamentalTypes;
 
 namespace torneTec.EIF.Datamanager.Opcode.Entities
@@ -27,8 +26,6 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
 
     private void InitAccessors()
     {
-      iDatActionGenerate = dataKernel.DataAspect.GetDataAccessor<string>("ActionGenerate");
-
       Handle = new Container("torneTec_EIF_OpcodeSequence", "Handle handling opcode_sequence objects");
       Handle.Add(typeof(Access), dataManagement);
       Handle.Add("DataKernel", typeof(Access), dataKernel);
@@ -61,7 +58,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Entities
     {
       var result = new DeletePropagationDataAccessor(iDatIsDeleted, iDatClientIsDeleted);
 
-      result.PreDelete = (IForest<IObjectBase>)new CombinedRelationAccessor(new[]{
+      result.PreDelete = new CombinedRelationAccessor(new[]{
         iRelOpcodeSubSeqElemInfoPrep,
         iRelOpcodeSubSeqElemInfoExec,
         iRelOpcodeSubSeqElemInfoPost});
