@@ -391,9 +391,9 @@ namespace torneTec.EIF.Action
                     break;
                 }
 
-                int iValueKM = (int)ByteEnumeratorBufferKM.Current;
+                int iValueKM = ByteEnumeratorBufferKM.Current;
                 byte byteRamBack = (byte)(byteBufferContent & (~iValueKM));
-                int ibyteKernel = (int)ByteEnumeratorBufferKC.Current;
+                int ibyteKernel = ByteEnumeratorBufferKC.Current;
                 ibyteKernel = ibyteKernel & iValueKM;
                 byte byteCurrent = (byte)(ibyteKernel | byteRamBack);
 

@@ -66,7 +66,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
         {
             get
             {
-                return this.Children(Decorated.TopNodes as IEnumerable<IObjectBase>, iRelOpcodeNext.TopNodes);
+                return this.Children(Decorated.TopNodes, iRelOpcodeNext.TopNodes);
             }
         }
 
@@ -318,7 +318,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                 if (OpcodeProcessed.Contains(iObjectOpcode))
                 {
                     return iObjectOpcodes;
-                };
+                }
 
                 OpcodeProcessed.Add(iObjectOpcode);
                 iObjectOpcodes.Add(iObjectOpcode);
@@ -375,9 +375,9 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                     {
                         // IF loop end - but not END_IF -> continue True
                         List<IObjectBase> OpcodesCodeReturn;
-                        List<IObjectBase> OpCodesDataentityend = new List<IObjectBase>(OpcodesEnd);
-                        OpCodesDataentityend.Add(ChildOpcode);
-                        ParseOpcode(OpcodesFalse, OpCodesDataentityend, OpcodeProcessed, iObjectOpcodeCallStack, out OpcodesCodeReturn, prefix + " ");
+                        List<IObjectBase> OpcodesCodeEndFalse = new List<IObjectBase>(OpcodesEnd);
+                        OpcodesCodeEndFalse.Add(ChildOpcode);
+                        ParseOpcode(OpcodesFalse, OpcodesCodeEndFalse, OpcodeProcessed, iObjectOpcodeCallStack, out OpcodesCodeReturn, prefix + " ");
                         iObjectOpcodes.AddRange(OpcodesCodeReturn);
                     }
                     else if (OpcodesTrue != null)

@@ -591,36 +591,36 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                     IRelationAccessor iSequenceExit = initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Exit");
 
                     IRelationAccessor iModPre = initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Pre");
-                    IRelationAccessor iModPst = initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Post");
+                    IRelationAccessor iModPost = initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Post");
 
                     IRelationAccessor iOpcode = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode", args[0]);
                     IRelationAccessor iOpcodeInner = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification2Opcode_Inner", args[0]);
 
-                    IRelationAccessor iOpcode_5_6 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iSequenceEntry, iOpcode });
-                    IRelationAccessor iOpcode_6_7 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iSequenceHookPre, iOpcode });
-                    IRelationAccessor iOpcode_7_8 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iSequenceExecute, iOpcode });
-                    IRelationAccessor iOpcode_8_9 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iSequenceHookPost, iOpcode });
-                    IRelationAccessor iOpcode_9_10 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iSequenceExit, iOpcode });
-                    IRelationAccessor iOpcode_3_4 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iSequence, iOpcode });
+                    IRelationAccessor iSequenceEntryOpcode = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iSequenceEntry, iOpcode });
+                    IRelationAccessor iSequenceHookPreOpcode = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iSequenceHookPre, iOpcode });
+                    IRelationAccessor iSequenceExecuteOpcode = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iSequenceExecute, iOpcode });
+                    IRelationAccessor iSequenceHookPostOpcode = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iSequenceHookPost, iOpcode });
+                    IRelationAccessor iSequenceExitOpcode = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iSequenceExit, iOpcode });
+                    IRelationAccessor iSequenceOpcode = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iSequence, iOpcode });
 
-                    IRelationAccessor iOpcode_2_6 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iModPre, iOpcodeInner });
-                    IRelationAccessor iOpcode_8_11 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iModPst, iOpcodeInner });
+                    IRelationAccessor iModPreInner = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iModPre, iOpcodeInner });
+                    IRelationAccessor iModPostInner = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain", args[0], new IRelationAccessor[] { iModPost, iOpcodeInner });
 
                     return initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch", args[0],
-                        iOpcode_5_6,
+                        iSequenceEntryOpcode,
                         initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch", args[0],
-                           iOpcode_6_7,
+                           iSequenceHookPreOpcode,
                            initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch", args[0],
-                              iOpcode_2_6,
+                              iModPreInner,
                               initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch", args[0],
-                                 iOpcode_3_4,
+                                 iSequenceOpcode,
                                  initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch", args[0],
-                                    iOpcode_7_8,
+                                    iSequenceExecuteOpcode,
                                     initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch", args[0],
-                                       iOpcode_8_9,
+                                       iSequenceHookPostOpcode,
                                        initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch", args[0],
-                                          iOpcode_8_11,
-                                          iOpcode_9_10)))))));
+                                          iModPostInner,
+                                          iSequenceExitOpcode)))))));
                 });
         }
 
@@ -715,9 +715,9 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                 "torneTec_EIF_Opcode_Modification2Opcode_Moved", args, 0,
                 (relationName, relationArgs) =>
                 {
-                    IRelationAccessor iPredAcc = initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Moved");
+                    IRelationAccessor iRelMoved = initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Moved");
                     return initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Redirect",
-                        args[0], iRelInvalid, iPredAcc, iRelInvalid, iRelInvalid);
+                        args[0], iRelInvalid, iRelMoved, iRelInvalid, iRelInvalid);
                 });
         }
 
@@ -788,7 +788,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
         }
 
         /// <summary>
-        /// Relation of the Opcode_Modification_Exit_PreOst to Opcode_Sequence_Exit concatenated with Opcode_Modification_Post.
+        /// Relation of the Opcode_Modification_Exit_Post to Opcode_Sequence_Exit concatenated with Opcode_Modification_Post.
         /// </summary>
         [RelationAccessorProvider("torneTec_EIF_Opcode_Modification2Opcode_Exit_Post")]
         public static IRelationAccessor OpcodeModification2OpcodeExitPost(IInitializationInfo initInfo, IList args)
@@ -838,17 +838,17 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                     IRelationAccessor iSequenceExit = initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Sequence_Exit");
 
                     IRelationAccessor iModPre = initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Pre");
-                    IRelationAccessor iModPst = initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Post");
+                    IRelationAccessor iModPost = initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification_Post");
 
                     IRelationAccessor iOpcode = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode", args[0]);
                     IRelationAccessor iOpcodeInner = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Modification2Opcode_Inner", args[0]);
 
-                    IRelationAccessor iOpcode_2_3_4 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch",
+                    IRelationAccessor iOpcodePrepareExecute = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch",
                         args[0],
                         initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Prepare"),
                         initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Execute"));
 
-                    IRelationAccessor iOpcode_7_5_8_6_7_9 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
+                    IRelationAccessor iSequenceEntryOpcodePost = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
                         args[0],
                         new IRelationAccessor[]
                         {
@@ -856,48 +856,48 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                             initInfo.BaseAccess.DataAspect.GetRelationAccessor("torneTec_EIF_Opcode_Post")
                         });
 
-                    IRelationAccessor iOpcode_7_6_7 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
+                    IRelationAccessor iSequenceHookPreOpcode = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
                         args[0],
                         new IRelationAccessor[] { iSequenceHookPre, iOpcode });
 
-                    IRelationAccessor iOpcode_9_8_6_7_8 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
+                    IRelationAccessor iSequenceExecuteOpcode = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
                         args[0],
                         new IRelationAccessor[] { iSequenceExecute, iOpcode });
 
-                    IRelationAccessor iOpcode_9_8_6_8 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
+                    IRelationAccessor iSequenceHookPostOpcode = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
                         args[0],
                         new IRelationAccessor[] { iSequenceHookPost, iOpcode });
 
-                    IRelationAccessor iOpcode_11_9 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
+                    IRelationAccessor iSequenceExitOpcodePrepareExecute = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
                         args[0],
-                        new IRelationAccessor[] { iSequenceExit, iOpcode_2_3_4 });
+                        new IRelationAccessor[] { iSequenceExit, iOpcodePrepareExecute });
 
-                    IRelationAccessor iOpcode_2 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
+                    IRelationAccessor iSequenceOpcode = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
                         args[0],
                         new IRelationAccessor[] { iSequence, iOpcode });
 
-                    IRelationAccessor iOpcode_2_11 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
+                    IRelationAccessor iModPreInner = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
                         args[0],
                         new IRelationAccessor[] { iModPre, iOpcodeInner });
 
-                    IRelationAccessor iOpcode_8_11 = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
+                    IRelationAccessor iModPostInner = initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_RelationChain",
                         args[0],
-                        new IRelationAccessor[] { iModPst, iOpcodeInner });
+                        new IRelationAccessor[] { iModPost, iOpcodeInner });
 
                     return initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch",
-                        args[0], iOpcode_7_5_8_6_7_9,
-                        initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch", args[0], iOpcode_7_6_7,
+                        args[0], iSequenceEntryOpcodePost,
+                        initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch", args[0], iSequenceHookPreOpcode,
                            initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch",
-                              args[0], iOpcode_2_11,
+                              args[0], iModPreInner,
                               initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch",
-                                 args[0], iOpcode_2,
+                                 args[0], iSequenceOpcode,
                                  initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch",
-                                    args[0], iOpcode_9_8_6_7_8,
+                                    args[0], iSequenceExecuteOpcode,
                                     initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch",
-                                       args[0], iOpcode_9_8_6_8,
+                                       args[0], iSequenceHookPostOpcode,
                                        initInfo.Access.DataAspect.GetRelationAccessor("torneTec_EIF_ConcatenateDispatch",
-                                          args[0], iOpcode_8_11,
-                                          iOpcode_11_9)))))));
+                                          args[0], iModPostInner,
+                                          iSequenceExitOpcodePrepareExecute)))))));
                 });
         }
 
