@@ -132,9 +132,9 @@ namespace torneTec.EIF.Action
                 return false;
             }
 
-            IObjectBase iDatObject = OpcodeProvider();
+            IObjectBase iObjectOpcode = OpcodeProvider();
 
-            IEnumerable<byte> Buffer = this.iDatOpcode.GetValue(iDatObject);
+            IEnumerable<byte> Buffer = this.iDatOpcode.GetValue(iObjectOpcode);
 
             UInt64 Number = BitHandler.ConvertValueU(Buffer, 0, 0, (uint) (Buffer.Count() * 8), BithandlerFlags);
 
@@ -152,9 +152,9 @@ namespace torneTec.EIF.Action
                 return false;
             }
 
-            IObjectBase iDatObject = OpcodeProvider();
+            IObjectBase iObjectOpcode = OpcodeProvider();
 
-            UInt64 Number = this.iDatAddress.GetValue(iDatObject);
+            UInt64 Number = this.iDatAddress.GetValue(iObjectOpcode);
 
             Value = ValueType.New<T>(Number);
 
@@ -172,15 +172,15 @@ namespace torneTec.EIF.Action
 
             try
             {
-                IObjectBase iDatObject = OpcodeProvider();
+                IObjectBase iObjectOpcode = OpcodeProvider();
 
-                if (false == this.iDatAddressNextValid.GetValue(iDatObject))
+                if (false == this.iDatAddressNextValid.GetValue(iObjectOpcode))
                 {
                     Value = ValueType.Invalid;
                     return true;
                 }
 
-                UInt64 Number = this.iDatAddressNext.GetValue(iDatObject);
+                UInt64 Number = this.iDatAddressNext.GetValue(iObjectOpcode);
 
                 Value = ValueType.New<T>(Number);
 
@@ -205,14 +205,14 @@ namespace torneTec.EIF.Action
 
             try
             {
-                IObjectBase iDatObject = OpcodeProvider();
+                IObjectBase iObjectOpcode = OpcodeProvider();
 
-                if (false == this.iDatAddressNextPositiveValid.GetValue(iDatObject))
+                if (false == this.iDatAddressNextPositiveValid.GetValue(iObjectOpcode))
                 {
                     Value = ValueType.Invalid;
                     return true;
                 }
-                UInt64 Number = this.iDatAddressNextPositive.GetValue(iDatObject);
+                UInt64 Number = this.iDatAddressNextPositive.GetValue(iObjectOpcode);
 
                 Value = ValueType.New<T>(Number);
 
@@ -237,11 +237,11 @@ namespace torneTec.EIF.Action
 
             try
             {
-                IObjectBase iDatObject = OpcodeProvider();
+                IObjectBase iObjectOpcode = OpcodeProvider();
 
-                UInt64 Number = this.iDatAddressNextNegative.GetValue(iDatObject);
+                UInt64 Number = this.iDatAddressNextNegative.GetValue(iObjectOpcode);
 
-                if (false == this.iDatAddressNextNegativeValid.GetValue(iDatObject))
+                if (false == this.iDatAddressNextNegativeValid.GetValue(iObjectOpcode))
                 {
                     Value = ValueType.Invalid;
                     return true;
@@ -268,15 +268,15 @@ namespace torneTec.EIF.Action
                 return false;
             }
 
-            IObjectBase iDatObject = OpcodeProvider();
+            IObjectBase iObjectOpcode = OpcodeProvider();
 
-            if(false == this.iDatAddressMemReadValid.GetValue(iDatObject))
+            if(false == this.iDatAddressMemReadValid.GetValue(iObjectOpcode))
             {
                 Value = ValueType.Invalid;
                 return true;
             }
 
-            UInt64 Number = this.iDatAddressMemRead.GetValue(iDatObject);
+            UInt64 Number = this.iDatAddressMemRead.GetValue(iObjectOpcode);
 
             Value = ValueType.New<T>(Number);
 
@@ -292,15 +292,15 @@ namespace torneTec.EIF.Action
                 return false;
             }
 
-            IObjectBase iDatObject = OpcodeProvider();
+            IObjectBase iObjectOpcode = OpcodeProvider();
 
-            if (false == this.iDatAddressMemWriteValid.GetValue(iDatObject))
+            if (false == this.iDatAddressMemWriteValid.GetValue(iObjectOpcode))
             {
                 Value = ValueType.Invalid;
                 return true;
             }
 
-            UInt64 Number = this.iDatAddressMemWrite.GetValue(iDatObject);
+            UInt64 Number = this.iDatAddressMemWrite.GetValue(iObjectOpcode);
 
             Value = ValueType.New<T>(Number);
 
@@ -316,15 +316,15 @@ namespace torneTec.EIF.Action
                 return false;
             }
 
-            IObjectBase iDatObject = OpcodeProvider();
+            IObjectBase iObjectOpcode = OpcodeProvider();
 
-            if (false == this.iDatSizeMemReadValid.GetValue(iDatObject))
+            if (false == this.iDatSizeMemReadValid.GetValue(iObjectOpcode))
             {
                 Value = ValueType.Invalid;
                 return true;
             }
 
-            UInt64 Number = this.iDatSizeMemRead.GetValue(iDatObject);
+            UInt64 Number = this.iDatSizeMemRead.GetValue(iObjectOpcode);
 
             Value = ValueType.New<T>(Number);
 
@@ -340,15 +340,15 @@ namespace torneTec.EIF.Action
                 return false;
             }
 
-            IObjectBase iDatObject = OpcodeProvider();
+            IObjectBase iObjectOpcode = OpcodeProvider();
 
-            if (false == this.iDatSizeMemWriteValid.GetValue(iDatObject))
+            if (false == this.iDatSizeMemWriteValid.GetValue(iObjectOpcode))
             {
                 Value = ValueType.Invalid;
                 return true;
             }
 
-            UInt64 Number = this.iDatSizeMemWrite.GetValue(iDatObject);
+            UInt64 Number = this.iDatSizeMemWrite.GetValue(iObjectOpcode);
 
             Value = ValueType.New<T>(Number);
 
@@ -367,13 +367,13 @@ namespace torneTec.EIF.Action
                 return true;
             }
 
-            IObjectBase iDatObject = OpcodeProvider();
+            IObjectBase iObjectOpcode = OpcodeProvider();
 
-            IObjectBase ObjectKernelCode = this.iRelOpcodeInfo.Children(iDatObject).FirstOrDefault();
-            IObjectBase ObjectKernelMask = this.iRelOpcodeFormat.Children(ObjectKernelCode).FirstOrDefault();
+            IObjectBase ObjectKernelInfo = this.iRelOpcodeInfo.Children(iObjectOpcode).FirstOrDefault();
+            IObjectBase ObjectKernelFormat = this.iRelOpcodeFormat.Children(ObjectKernelInfo).FirstOrDefault();
 
-            IEnumerable<byte> BufferKernelCode = this.iDatKernelOpcode.GetValue(ObjectKernelCode);
-            IEnumerable<byte> BufferKernelMask = this.iDatKernelMask.GetValue(ObjectKernelMask);
+            IEnumerable<byte> BufferKernelCode = this.iDatKernelOpcode.GetValue(ObjectKernelInfo);
+            IEnumerable<byte> BufferKernelMask = this.iDatKernelMask.GetValue(ObjectKernelFormat);
 
             IEnumerable<byte> BufferContent = BitHandler.ConvertValueU((UInt64) Value, 0, 0, (UInt32) (BufferKernelCode.Count() * 8), BithandlerFlags);
 
@@ -400,7 +400,7 @@ namespace torneTec.EIF.Action
                 ListOfBytes.Add(byteCurrent);
             }
 
-            this.iDatOpcode.SetValue(iDatObject, ListOfBytes);
+            this.iDatOpcode.SetValue(iObjectOpcode, ListOfBytes);
 
             return true;
         }
@@ -417,9 +417,9 @@ namespace torneTec.EIF.Action
                 return true;
             }
 
-            IObjectBase iDatObject = OpcodeProvider();
+            IObjectBase iObjectOpcode = OpcodeProvider();
 
-            this.iDatAddressNext.SetValue(iDatObject, (UInt64)Value);
+            this.iDatAddressNext.SetValue(iObjectOpcode, (UInt64)Value);
 
             return true;
         }
@@ -436,9 +436,9 @@ namespace torneTec.EIF.Action
                 return true;
             }
 
-            IObjectBase iDatObject = OpcodeProvider();
+            IObjectBase iObjectOpcode = OpcodeProvider();
 
-            this.iDatAddressNextPositive.SetValue(iDatObject, (UInt64)Value);
+            this.iDatAddressNextPositive.SetValue(iObjectOpcode, (UInt64)Value);
 
             return true;
         }
@@ -455,9 +455,9 @@ namespace torneTec.EIF.Action
                 return true;
             }
 
-            IObjectBase iDatObject = OpcodeProvider();
+            IObjectBase iObjectOpcode = OpcodeProvider();
 
-            this.iDatAddressNextNegative.SetValue(iDatObject, (UInt64) Value);
+            this.iDatAddressNextNegative.SetValue(iObjectOpcode, (UInt64) Value);
 
             return true;
         }
@@ -471,17 +471,17 @@ namespace torneTec.EIF.Action
                 return false;
             }
 
-            IObjectBase iDatObject = OpcodeProvider();
+            IObjectBase iObjectOpcode = OpcodeProvider();
             if ((bool) Value)
             {
-                if(this.iDatAddressMemReadValid.GetValue(iDatObject) && (this.iDatAddressMemRead.GetValue(iDatObject) != (UInt64) Value))
+                if(this.iDatAddressMemReadValid.GetValue(iObjectOpcode) && (this.iDatAddressMemRead.GetValue(iObjectOpcode) != (UInt64) Value))
                 {
-                    this.iDatFlags.SetValue(iDatObject, this.iDatFlags.GetValue(iDatObject) | 0x08000000u);
+                    this.iDatFlags.SetValue(iObjectOpcode, this.iDatFlags.GetValue(iObjectOpcode) | 0x08000000u);
                 }
 
-                this.iDatAddressMemRead.SetValue(iDatObject, (UInt64) Value);
+                this.iDatAddressMemRead.SetValue(iObjectOpcode, (UInt64) Value);
             }
-            this.iDatAddressMemReadValid.SetValue(iDatObject, (bool) Value);
+            this.iDatAddressMemReadValid.SetValue(iObjectOpcode, (bool) Value);
 
             return true;
         }
@@ -495,17 +495,17 @@ namespace torneTec.EIF.Action
                 return false;
             }
 
-            IObjectBase iDatObject = OpcodeProvider();
+            IObjectBase iObjectOpcode = OpcodeProvider();
             if ((bool) Value)
             {
-                if (this.iDatAddressMemWriteValid.GetValue(iDatObject) && (this.iDatAddressMemWrite.GetValue(iDatObject) != (UInt64) Value))
+                if (this.iDatAddressMemWriteValid.GetValue(iObjectOpcode) && (this.iDatAddressMemWrite.GetValue(iObjectOpcode) != (UInt64) Value))
                 {
-                    this.iDatFlags.SetValue(iDatObject, this.iDatFlags.GetValue(iDatObject) | 0x08000000u);
+                    this.iDatFlags.SetValue(iObjectOpcode, this.iDatFlags.GetValue(iObjectOpcode) | 0x08000000u);
                 }
 
-                this.iDatAddressMemWrite.SetValue(iDatObject, (UInt64) Value);
+                this.iDatAddressMemWrite.SetValue(iObjectOpcode, (UInt64) Value);
             }
-            this.iDatAddressMemWriteValid.SetValue(iDatObject, (bool) Value);
+            this.iDatAddressMemWriteValid.SetValue(iObjectOpcode, (bool) Value);
 
             return true;
         }
@@ -519,17 +519,17 @@ namespace torneTec.EIF.Action
                 return false;
             }
 
-            IObjectBase iDatObject = OpcodeProvider();
+            IObjectBase iObjectOpcode = OpcodeProvider();
             if ((bool) Value)
             {
-                if (this.iDatSizeMemReadValid.GetValue(iDatObject) && (this.iDatSizeMemRead.GetValue(iDatObject) != (UInt64) Value))
+                if (this.iDatSizeMemReadValid.GetValue(iObjectOpcode) && (this.iDatSizeMemRead.GetValue(iObjectOpcode) != (UInt64) Value))
                 {
-                    this.iDatFlags.SetValue(iDatObject, this.iDatFlags.GetValue(iDatObject) | 0x08000000u);
+                    this.iDatFlags.SetValue(iObjectOpcode, this.iDatFlags.GetValue(iObjectOpcode) | 0x08000000u);
                 }
 
-                this.iDatSizeMemRead.SetValue(iDatObject, (UInt64) Value);
+                this.iDatSizeMemRead.SetValue(iObjectOpcode, (UInt64) Value);
             }
-            this.iDatSizeMemReadValid.SetValue(iDatObject, (bool) Value);
+            this.iDatSizeMemReadValid.SetValue(iObjectOpcode, (bool) Value);
 
             return true;
         }
@@ -543,17 +543,17 @@ namespace torneTec.EIF.Action
                 return false;
             }
 
-            IObjectBase iDatObject = OpcodeProvider();
+            IObjectBase iObjectOpcode = OpcodeProvider();
             if ((bool) Value)
             {
-                if (this.iDatSizeMemWriteValid.GetValue(iDatObject) && (this.iDatSizeMemWrite.GetValue(iDatObject) != (UInt64) Value))
+                if (this.iDatSizeMemWriteValid.GetValue(iObjectOpcode) && (this.iDatSizeMemWrite.GetValue(iObjectOpcode) != (UInt64) Value))
                 {
-                    this.iDatFlags.SetValue(iDatObject, this.iDatFlags.GetValue(iDatObject) | 0x08000000u);
+                    this.iDatFlags.SetValue(iObjectOpcode, this.iDatFlags.GetValue(iObjectOpcode) | 0x08000000u);
                 }
 
-                this.iDatSizeMemWrite.SetValue(iDatObject, (UInt64) Value);
+                this.iDatSizeMemWrite.SetValue(iObjectOpcode, (UInt64) Value);
             }
-            this.iDatSizeMemWriteValid.SetValue(iDatObject, (bool) Value);
+            this.iDatSizeMemWriteValid.SetValue(iObjectOpcode, (bool) Value);
 
             return true;
         }

@@ -85,7 +85,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                 IObjectBase parent2Modify = relationPost2Modify.Children(follower2Modify).FirstOrDefault();
                 IObjectBase opcode2Modify = null;
                 
-                foreach (var ecbSequence in eN)
+                foreach (var sequence in eN)
                 {
                     opcode2Modify = null;
                     ulong addressCurrentBlock = 0;
@@ -118,7 +118,7 @@ namespace torneTec.EIF.Datamanager.Opcode.Relation
                             if (remainingSize >= 4)
                             {
                                 // create modification member
-                                opcode2Modify = iGenOpcodeModification.Generate(parent2Modify, ecbSequence, addressInsertedCandidate);
+                                opcode2Modify = iGenOpcodeModification.Generate(parent2Modify, sequence, addressInsertedCandidate);
                                 if (null != opcode2Modify)
                                 {
                                     var opcodeLength = OpcodeTool.iDatLength.GetValue(opcode2Modify);
